@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// Thrown with no message; the type itself is the only information.
+/// </summary>
+public class IncorrectContextException : Exception
+{
+    public IncorrectContextException() { }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no behaviour; adding it to an object does nothing.
+/// </summary>
+public class OceanDepthColourCorrection : MonoBehaviour
+{ 
+	void Start ()
+    {
+	
+	}
+	
+	void Update ()
+    {
+	
+	}
+}
