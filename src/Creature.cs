@@ -2,17 +2,6 @@ using System;
 using Sirenix.OdinInspector;
 using UnityEngine;
 
-public interface IViewTargetMoverToTarget
-{
-    void MoveToTarget(ViewTarget newViewTarget);
-    void RemoveTarget();
-}
-
-public interface IViewTargetStopAtTarget
-{
-    void SetStopNearTargetFlag(bool stopNearT);
-}
-
 public class Creature : MonoBehaviour, IViewTargetMoverToTarget, IViewTargetStopAtTarget
 {
     [SerializeField]

@@ -4,5 +4,7 @@
 public enum DensityModel
 {
 	Explicit,
-	ComplexModel
+	ComplexModel,
+	SimpleModel,
+	CurveByDepthValue
 }

@@ -26,7 +26,7 @@ public class HelpPage : MonoBehaviour {
 
 	void CodeAreasController_OnStateChange (CodeAreasController.CodeAreaState newState)
 	{
-		if (newState != CodeAreasController.CodeAreaState.Off) {
+		if (newState != CodeAreasController.CodeAreaState.Console) {
 			groupIamDrunkAHAHAHA.DOKill();
 			groupIamDrunkAHAHAHA.DOFade(0, 0.8f);
 		}

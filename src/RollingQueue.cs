@@ -265,7 +265,7 @@ public class RollingQueue
                 {
                     if (entireQueue[i].blockDepth < blockDepth)
                     {
-                        if(entireQueue[i].FirstTokenType == TokenType.FlowControl && entireQueue[i].compileTokens[0].tokenEnumData == (int)FlowControlType.For){
+                        if(entireQueue[i].FirstTokenType == TokenType.FlowControl && entireQueue[i].compileTokens[0].tokenEnumData == (int)ControlFlowType.Loop){
                             block.AddText(entireQueue[i].OriginalCode);
                         }
                         break;

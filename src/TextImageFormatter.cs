@@ -32,7 +32,7 @@ public static class TextImageFormatter
 	/// If any text matches key code, replace with corresponding richText representation.
 	/// e.g. "[SHIFT]" becomes "<sprite name="shift">"
 	/// </summary>
-	public static string ReplaceKeys(string text)
+	public static string ReplaceKeys(this string text)
 	{
 		// Codes are replaced in list order and matching is case-sensitive, so "[enter]" stays as
 		// written; text with no codes comes back unchanged.

@@ -319,11 +319,11 @@ public class WhaleAnimatorController : MonoBehaviour
     {
       stroke = DirectionMagnitude.FullDown;
     }
-    else if (oldTailPosition == Position.Down && tailPosition == Position.Still || oldTailPosition == Position.Still && tailPosition == Position.Up)
+    else if (oldTailPosition == Position.Down && tailPosition == Position.Straight || oldTailPosition == Position.Straight && tailPosition == Position.Up)
     {
       stroke = DirectionMagnitude.HalfUp;
     }
-    else if (oldTailPosition == Position.Up && tailPosition == Position.Still || oldTailPosition == Position.Still && tailPosition == Position.Down)
+    else if (oldTailPosition == Position.Up && tailPosition == Position.Straight || oldTailPosition == Position.Straight && tailPosition == Position.Down)
     {
       stroke = DirectionMagnitude.HalfDown;
     }
@@ -341,11 +341,11 @@ public class WhaleAnimatorController : MonoBehaviour
     {
       stroke = DirectionMagnitude.FullDown;
     }
-    else if (oldBodyPosition == Position.Down && bodyPosition == Position.Still || oldBodyPosition == Position.Still && bodyPosition == Position.Up)
+    else if (oldBodyPosition == Position.Down && bodyPosition == Position.Straight || oldBodyPosition == Position.Straight && bodyPosition == Position.Up)
     {
       stroke = DirectionMagnitude.HalfUp;
     }
-    else if (oldBodyPosition == Position.Up && bodyPosition == Position.Still || oldBodyPosition == Position.Still && bodyPosition == Position.Down)
+    else if (oldBodyPosition == Position.Up && bodyPosition == Position.Straight || oldBodyPosition == Position.Straight && bodyPosition == Position.Down)
     {
       stroke = DirectionMagnitude.HalfDown;
     }
@@ -612,7 +612,7 @@ public class WhaleAnimatorController : MonoBehaviour
           case Position.Down:
             TweenTailUpDownPosition(-1, stepTime);
             break;
-          case Position.Still:
+          case Position.Straight:
             TweenTailUpDownPosition(0, stepTime);
             break;
         }

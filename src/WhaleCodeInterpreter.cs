@@ -211,7 +211,7 @@ public class WhaleCodeInterpreter : MonoBehaviour, IVariableLibraryWithUnknownCo
                 // Labels, no-ops and the stop-check push and pop are skipped, so a stop-when
                 // condition is only tested after instructions that do real work.
                 if (mi.Code != MachineInstruction.InstructionCode.Label &&
-                   mi.Code != MachineInstruction.InstructionCode.None &&
+                   mi.Code != MachineInstruction.InstructionCode.NoOp &&
                    mi.Code != MachineInstruction.InstructionCode.PopStopWhenCheck &&
                    mi.Code != MachineInstruction.InstructionCode.PushStopWhenCheck &&
                    currentFrameStack[0].Function.DoStopCheckAndScanForward(EvaluateBooleanCondition, currentFrameStack[0].PopScope))
@@ -338,7 +338,7 @@ public class WhaleCodeInterpreter : MonoBehaviour, IVariableLibraryWithUnknownCo
             else
             {
                 ConsoleCallbackCommand cmd = ConsoleController.RunInternalNonFunctionFunction(mi.Text);
-                if (cmd == ConsoleCallbackCommand.None)
+                if (cmd == ConsoleCallbackCommand.NotHandled)
                 {
                     throw new FunctionNotFoundException("Could not find function " + mi.Text, mi.Text);
                 }

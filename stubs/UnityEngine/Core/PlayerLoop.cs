@@ -1,0 +1,107 @@
+// Stand-in for Unity's player loop (Unity engine, not available here): the one entry the host and tests call to run a frame.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine {
+	public static class PlayerLoop {
+		/// <summary>Called once per fixed step after FixedUpdate with Time.fixedDeltaTime (defaults to UnityEngine.Physics.Simulate when present).</summary>
+		public static Action<float> PhysicsStep;
+		/// <summary>Called once per frame after the coroutines with Time.deltaTime (defaults to DG.Tweening.DOTween.ManualUpdate when present).</summary>
+		public static Action<float> TweenStep;
+
+		internal static readonly List<Object> destroyQueue = new List<Object>();
+
+		static PlayerLoop() {
+			Assembly stubs = typeof(PlayerLoop).Assembly;
+			MethodInfo simulate = stubs.GetType("UnityEngine.Physics")?.GetMethod("Simulate", new[] { typeof(float) });
+			if (simulate != null) PhysicsStep = (Action<float>)simulate.CreateDelegate(typeof(Action<float>));
+			MethodInfo manualUpdate = stubs.GetType("DG.Tweening.DOTween")?.GetMethod("ManualUpdate", new[] { typeof(float), typeof(float) });
+			if (manualUpdate != null) {
+				var update = (Action<float, float>)manualUpdate.CreateDelegate(typeof(Action<float, float>));
+				TweenStep = dt => update(dt, Time.unscaledDeltaTime);
+			}
+		}
+
+		/// <summary>Runs one frame: Start, fixed steps (FixedUpdate, physics, WaitForFixedUpdate), Update, coroutines, tweens, LateUpdate, destroys, key release.</summary>
+		public static void RunFrame(float deltaTime) {
+			Input.BeginFrame();
+			Time.BeginFrame(deltaTime);
+			RunStarts();
+			float step = Time.fixedDeltaTime;
+			while (step > 0 && Time.fixedTimeDouble + step <= Time.timeDouble + 1e-7) {
+				Time.fixedTimeDouble += step;
+				Time.fixedStepCount++;
+				Time.inFixedStep = true;
+				try {
+					ForEach(mb => mb.mFixedUpdate);
+					Hook(PhysicsStep, step);
+					Coroutine.RunPhase(true);
+				}
+				finally { Time.inFixedStep = false; }
+			}
+			RunStarts();
+			ForEach(mb => mb.mUpdate);
+			Coroutine.RunPhase(false);
+			Hook(TweenStep, Time.deltaTime);
+			ForEach(mb => mb.mLateUpdate);
+			FlushDestroyQueue();
+			Input.EndFrame();
+		}
+
+		/// <summary>Destroys every object (with OnDisable/OnDestroy) and resets Time and Input, for a new scene.</summary>
+		public static void Reset() {
+			destroyQueue.Clear();
+			for (int pass = 0; pass < 10; pass++) {
+				var live = GameObject.all.FindAll(g => !g.destroyed);
+				if (live.Count == 0) break;
+				foreach (var go in live) if (go.transform.parentInternal == null) Object.DestroyImmediate(go);
+				foreach (var go in live) if (!go.destroyed) Object.DestroyImmediate(go);
+			}
+			GameObject.all.Clear();
+			Lifecycle.behaviours.Clear();
+			Coroutine.running.Clear();
+			destroyQueue.Clear();
+			Time.Reset();
+			Input.Reset();
+		}
+
+		static void RunStarts() {
+			var list = Lifecycle.behaviours;
+			for (int i = 0; i < list.Count; i++) {
+				var mb = list[i];
+				if (mb.started || mb.destroyed || !mb.awoken || !mb._enabled || !mb.gameObject.activeInHierarchy) continue;
+				mb.started = true;
+				Lifecycle.Call(mb.mStart);
+				if (mb.mStartCoroutine != null) mb.StartCoroutine(mb.mStartCoroutine());
+			}
+		}
+
+		static void ForEach(Func<MonoBehaviour, Action> message) {
+			var list = Lifecycle.behaviours;
+			int count = list.Count;
+			for (int i = 0; i < count; i++) {
+				var mb = list[i];
+				Action a = message(mb);
+				if (a == null || !mb.started || mb.destroyed || !mb._enabled || !mb.gameObject.activeInHierarchy) continue;
+				Lifecycle.Call(a);
+			}
+		}
+
+		static void Hook(Action<float> hook, float dt) {
+			if (hook == null) return;
+			try { hook(dt); }
+			catch (Exception e) { Debug.LogException(e); }
+		}
+
+		static void FlushDestroyQueue() {
+			while (destroyQueue.Count > 0) {
+				var batch = destroyQueue.ToArray();
+				destroyQueue.Clear();
+				foreach (var o in batch) Object.DestroyImmediate(o);
+			}
+			GameObject.all.RemoveAll(g => g.destroyed);
+			Lifecycle.behaviours.RemoveAll(mb => mb.destroyed);
+		}
+	}
+}

@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.RaycastHit (Unity engine, not available here): what Physics.Raycast reports.
+namespace UnityEngine {
+	public struct RaycastHit {
+		public Collider collider;
+		public float distance;
+		public Vector3 normal;
+		public Vector3 point;
+		public Transform transform { get { return collider != null ? collider.transform : null; } }
+	}
+}

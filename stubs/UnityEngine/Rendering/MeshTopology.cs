@@ -1,0 +1,4 @@
+// Stand-in for UnityEngine.MeshTopology (Unity engine, not available here).
+namespace UnityEngine {
+	public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
+}

@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine.RenderSettings (Unity engine, not available here): the scene's lighting and fog settings, only held.
+using UnityEngine.Rendering;
+
+namespace UnityEngine {
+	public static class RenderSettings {
+		public static Color ambientLight;
+		public static AmbientMode ambientMode = AmbientMode.Skybox;
+		public static bool fog;
+		public static Color fogColor;
+		public static float fogDensity;
+		public static FogMode fogMode = FogMode.ExponentialSquared;
+	}
+}

@@ -1,0 +1,22 @@
+// Stand-in for UnityEngine.TextGenerationSettings (Unity engine, not available here): the settings a TextGenerator lays text out with.
+namespace UnityEngine
+{
+	public struct TextGenerationSettings
+	{
+		public Font font;
+		public Color color;
+		public int fontSize;
+		public float lineSpacing;
+		public bool richText;
+		public float scaleFactor;
+		public FontStyle fontStyle;
+		public TextAnchor textAnchor;
+		public bool resizeTextForBestFit;
+		public int resizeTextMinSize;
+		public int resizeTextMaxSize;
+		public VerticalWrapMode verticalOverflow;
+		public HorizontalWrapMode horizontalOverflow;
+		public Vector2 generationExtents;
+		public Vector2 pivot;
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine.VerticalWrapMode (Unity engine, not available here).
+namespace UnityEngine
+{
+	public enum VerticalWrapMode
+	{
+		Truncate, Overflow
+	}
+}
