@@ -7,7 +7,6 @@ namespace DG.Tweening
 {
 	public abstract class Tween
 	{
-		static readonly Action<float> step = dt => DOTween.ManualUpdate(dt, dt);
 
 		internal object target;
 		internal float delay, duration;
@@ -21,8 +20,6 @@ namespace DG.Tweening
 		{
 			this.target = target;
 			this.duration = duration;
-			if (PlayerLoop.TweenStep == null)
-				PlayerLoop.TweenStep = step;
 			DOTween.live.Add(this);
 		}
 

@@ -1,27 +1,15 @@
 // Stand-in for Unity's player loop (Unity engine, not available here): the one entry the host and tests call to run a frame.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine {
 	public static class PlayerLoop {
-		/// <summary>Called once per fixed step after FixedUpdate with Time.fixedDeltaTime (defaults to UnityEngine.Physics.Simulate when present).</summary>
-		public static Action<float> PhysicsStep;
-		/// <summary>Called once per frame after the coroutines with Time.deltaTime (defaults to DG.Tweening.DOTween.ManualUpdate when present).</summary>
-		public static Action<float> TweenStep;
+		/// <summary>Called once per fixed step after FixedUpdate with Time.fixedDeltaTime.</summary>
+		public static Action<float> PhysicsStep = Physics.Simulate;
+		/// <summary>Called once per frame after the coroutines with Time.deltaTime.</summary>
+		public static Action<float> TweenStep = dt => DG.Tweening.DOTween.ManualUpdate(dt, Time.unscaledDeltaTime);
 
 		internal static readonly List<Object> destroyQueue = new List<Object>();
-
-		static PlayerLoop() {
-			Assembly stubs = typeof(PlayerLoop).Assembly;
-			MethodInfo simulate = stubs.GetType("UnityEngine.Physics")?.GetMethod("Simulate", new[] { typeof(float) });
-			if (simulate != null) PhysicsStep = (Action<float>)simulate.CreateDelegate(typeof(Action<float>));
-			MethodInfo manualUpdate = stubs.GetType("DG.Tweening.DOTween")?.GetMethod("ManualUpdate", new[] { typeof(float), typeof(float) });
-			if (manualUpdate != null) {
-				var update = (Action<float, float>)manualUpdate.CreateDelegate(typeof(Action<float, float>));
-				TweenStep = dt => update(dt, Time.unscaledDeltaTime);
-			}
-		}
 
 		/// <summary>Runs one frame: Start, fixed steps (FixedUpdate, physics, WaitForFixedUpdate), Update, coroutines, tweens, LateUpdate, destroys, key release.</summary>
 		public static void RunFrame(float deltaTime) {
@@ -62,6 +50,7 @@ namespace UnityEngine {
 			Lifecycle.behaviours.Clear();
 			Coroutine.running.Clear();
 			destroyQueue.Clear();
+			DG.Tweening.DOTween.live.Clear();
 			Time.Reset();
 			Input.Reset();
 		}

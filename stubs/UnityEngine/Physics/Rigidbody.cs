@@ -16,11 +16,6 @@ namespace UnityEngine {
 		public bool useGravity = true;
 		public bool isKinematic = false;
 
-		/// <summary>A body being made makes sure Physics.Simulate is wired into the player loop's fixed step.</summary>
-		public Rigidbody() {
-			if (PlayerLoop.PhysicsStep == null) PlayerLoop.PhysicsStep = Physics.Simulate;
-		}
-
 		public float mass { get { return _mass; } set { _mass = value > 1e-7f ? value : 1e-7f; } }
 
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
