@@ -7,7 +7,8 @@ public static class Scene
 	public static void Build()
 	{
 		PlayerLoop.Reset();
-		var camera = new GameObject("Main Camera");
-		camera.AddComponent<Camera>();
+		StartScene.Build();
+		ViewsScene.Build();
+		WorldScene.Build();
 	}
 }

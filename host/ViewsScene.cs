@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class ViewsScene
+{
+	public static void Build()
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class WorldScene
+{
+	public static void Build()
+	{
+	}
+}
