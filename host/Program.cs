@@ -35,6 +35,7 @@ public static class Program
 			double wait = nextFrame - clock.Elapsed.TotalSeconds;
 			if (wait > 0) Thread.Sleep(System.TimeSpan.FromSeconds(wait));
 		}
+		PlayerLoop.Quit();
 		screen.PrintChanges(System.Console.Out);
 	}
 }

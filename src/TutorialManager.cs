@@ -22,7 +22,7 @@ public class TutorialManager : MonoBehaviour {
 
     public static bool TutorialPlaying {
         get {
-            return (CurrentTutorial == null || !CurrentTutorial.tutorialObject.activeSelf);
+            return (CurrentTutorial != null && CurrentTutorial.tutorialObject.activeSelf);
         }
     }
 

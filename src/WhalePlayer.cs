@@ -178,9 +178,9 @@ public class WhalePlayer : MonoBehaviour
 
     public void OnWhaleCodeExecutionException(WhaleCodeExecutionException e)
     {
-        // Errors reach the on-screen log only while a conversable is active and no tutorial is
+        // Errors reach the on-screen log unless a conversable is listening or a tutorial is
         // running; otherwise they are dropped here.
-        if (ConsoleController.CurrentConversable &&
+        if (!ConsoleController.CurrentConversable &&
             !TutorialManager.TutorialPlaying)
         {
             // Expires the current entry first, so the error replaces it instead of stacking under

@@ -8,10 +8,12 @@ namespace UnityEngine {
 		public static Action<float> PhysicsStep = Physics.Simulate;
 		/// <summary>Called once per frame after the coroutines with Time.deltaTime.</summary>
 		public static Action<float> TweenStep = dt => DG.Tweening.DOTween.ManualUpdate(dt, Time.unscaledDeltaTime);
+		/// <summary>Called once per frame after LateUpdate: the cameras' render messages (nothing is drawn).</summary>
+		public static Action<float> RenderStep = dt => Camera.SendRenderMessages();
 
 		internal static readonly List<Object> destroyQueue = new List<Object>();
 
-		/// <summary>Runs one frame: Start, fixed steps (FixedUpdate, physics, WaitForFixedUpdate), Update, coroutines, tweens, LateUpdate, destroys, key release.</summary>
+		/// <summary>Runs one frame: Start, fixed steps (FixedUpdate, physics, WaitForFixedUpdate), Update, coroutines, tweens, LateUpdate, render messages, destroys, key release.</summary>
 		public static void RunFrame(float deltaTime) {
 			Input.BeginFrame();
 			Time.BeginFrame(deltaTime);
@@ -33,6 +35,7 @@ namespace UnityEngine {
 			Coroutine.RunPhase(false);
 			Hook(TweenStep, Time.deltaTime);
 			ForEach(mb => mb.mLateUpdate);
+			Hook(RenderStep, Time.deltaTime);
 			FlushDestroyQueue();
 			Input.EndFrame();
 		}
@@ -53,6 +56,20 @@ namespace UnityEngine {
 			DG.Tweening.DOTween.live.Clear();
 			Time.Reset();
 			Input.Reset();
+		}
+
+		/// <summary>The player quits: OnApplicationQuit on each live behaviour of an active object.</summary>
+		public static void Quit() {
+			const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
+			foreach (var mb in Lifecycle.behaviours.ToArray()) {
+				if (mb.destroyed || !mb.awoken || !mb.gameObject.activeInHierarchy) continue;
+				for (Type t = mb.GetType(); t != typeof(MonoBehaviour); t = t.BaseType) {
+					var m = t.GetMethod("OnApplicationQuit", flags, null, Type.EmptyTypes, null);
+					if (m == null) continue;
+					Lifecycle.Call((Action)m.CreateDelegate(typeof(Action), mb));
+					break;
+				}
+			}
 		}
 
 		static void RunStarts() {
