@@ -1,5 +1,5 @@
 // The screen of the start: the visible on-screen texts (Text and TextMeshPro, active, enabled, not
-// faded out by a CanvasGroup), printed as "object name: text" when they change.
+// faded out by its colour or a CanvasGroup), printed as "object name: text" when they change.
 using System.Collections.Generic;
 using System.IO;
 using TMPro;
@@ -14,9 +14,9 @@ public class ScreenPrinter
 	{
 		var texts = new List<KeyValuePair<Component, string>>();
 		foreach (Text text in Object.FindObjectsOfType<Text>())
-			if (text.enabled && !FadedOut(text.transform)) texts.Add(new KeyValuePair<Component, string>(text, text.text));
+			if (Visible(text)) texts.Add(new KeyValuePair<Component, string>(text, text.text));
 		foreach (TMP_Text text in Object.FindObjectsOfType<TMP_Text>())
-			if (text.enabled && !FadedOut(text.transform)) texts.Add(new KeyValuePair<Component, string>(text, text.text));
+			if (Visible(text)) texts.Add(new KeyValuePair<Component, string>(text, text.text));
 		return texts;
 	}
 
@@ -28,22 +28,26 @@ public class ScreenPrinter
 		return null;
 	}
 
-	static bool FadedOut(Transform t)
+	static bool Visible(Graphic text)
 	{
-		for (; t != null; t = t.parent) {
+		if (!text.enabled || text.color.a <= 0.01f) return false;
+		for (Transform t = text.transform; t != null; t = t.parent) {
 			CanvasGroup group = t.GetComponent<CanvasGroup>();
-			if (group != null && group.alpha <= 0.01f) return true;
+			if (group != null && group.alpha <= 0.01f) return false;
 		}
-		return false;
+		return true;
 	}
 
 	public void PrintChanges(TextWriter output)
 	{
-		foreach (var pair in VisibleTexts()) {
+		var visible = VisibleTexts();
+		foreach (var pair in visible) {
 			string old;
 			if (string.IsNullOrEmpty(pair.Value) || (shown.TryGetValue(pair.Key, out old) && old == pair.Value)) continue;
-			shown[pair.Key] = pair.Value;
 			output.WriteLine(pair.Key.name + ": " + pair.Value);
 		}
+		// A text that was hidden is printed again when it shows.
+		shown.Clear();
+		foreach (var pair in visible) shown[pair.Key] = pair.Value;
 	}
 }

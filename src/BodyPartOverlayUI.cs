@@ -95,7 +95,7 @@ public class BodyPartOverlayUI : MonoBehaviour
             scene.transform.localScale = Vector3.one;
 
             positionCanvases[position] = scene.GetComponent<CanvasGroup>();
-            positionTexts[position] = scene.GetComponentInChildren<Text>();
+            positionTexts[position] = scene.GetComponentInChildren<Text>(true);
 
             string positionName = position.ToString().ToUpper();
             scene.name = positionTexts[position].text = positionName;

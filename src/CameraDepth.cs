@@ -20,6 +20,7 @@ public class CameraDepth : MonoBehaviour {
 	}
 
 	void LateUpdate() {
+		WasAboveWater = IsAboveWater;
 		// A positive value counts as under water; zero or less is above.
 		Depth = WaterSurfaceController.GetWaveHeightAt(target.position, 0);
 
@@ -35,7 +36,5 @@ public class CameraDepth : MonoBehaviour {
 				if (OnCameraSubmerge != null) OnCameraSubmerge();
 			}
 		}
-
-		WasAboveWater = IsAboveWater;
 	}
 }

@@ -40,7 +40,7 @@ namespace UnityEngine {
 			Input.EndFrame();
 		}
 
-		/// <summary>Destroys every object (with OnDisable/OnDestroy) and resets Time and Input, for a new scene.</summary>
+		/// <summary>Destroys every object (with OnDisable/OnDestroy) and resets Time, Input and Random, for a new scene.</summary>
 		public static void Reset() {
 			destroyQueue.Clear();
 			for (int pass = 0; pass < 10; pass++) {
@@ -56,6 +56,7 @@ namespace UnityEngine {
 			DG.Tweening.DOTween.live.Clear();
 			Time.Reset();
 			Input.Reset();
+			Random.InitState(0);
 		}
 
 		/// <summary>The player quits: OnApplicationQuit on each live behaviour of an active object.</summary>

@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine.Camera (Unity engine, not available here): holds camera settings and works out frustum corners; draws nothing.
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine.Rendering;
 
 namespace UnityEngine {
@@ -30,6 +32,39 @@ namespace UnityEngine {
 				if (targetTexture != null && targetTexture.height > 0) return targetTexture.width / (float)targetTexture.height;
 				return Screen.height > 0 ? Screen.width / (float)Screen.height : 16f / 9f;
 			}
+		}
+
+		static readonly Dictionary<string, MethodInfo> renderMessages = new Dictionary<string, MethodInfo>();
+
+		/// <summary>
+		/// Unity's render messages of a frame (PlayerLoop.RenderStep): for each enabled camera of an active object,
+		/// OnPreRender and then OnRenderImage(source, destination) of each enabled behaviour beside it, in component
+		/// order. Nothing is drawn, so both textures are null.
+		/// </summary>
+		internal static void SendRenderMessages() {
+			foreach (Camera cam in FindObjectsOfType<Camera>()) {
+				if (!cam.enabled) continue;
+				foreach (string message in new[] { "OnPreRender", "OnRenderImage" })
+					foreach (MonoBehaviour mb in cam.GetComponents<MonoBehaviour>()) {
+						MethodInfo m = RenderMessage(mb.GetType(), message);
+						if (m == null || !mb.enabled || !mb.started || mb.destroyed) continue;
+						if (m.GetParameters().Length == 0) Lifecycle.Call((Action)m.CreateDelegate(typeof(Action), mb));
+						else {
+							var image = (Action<RenderTexture, RenderTexture>)m.CreateDelegate(typeof(Action<RenderTexture, RenderTexture>), mb);
+							Lifecycle.Call(() => image(null, null));
+						}
+					}
+			}
+		}
+
+		static MethodInfo RenderMessage(Type type, string message) {
+			string key = type.FullName + "." + message;
+			MethodInfo found;
+			if (renderMessages.TryGetValue(key, out found)) return found;
+			Type[] parameters = message == "OnRenderImage" ? new[] { typeof(RenderTexture), typeof(RenderTexture) } : Type.EmptyTypes;
+			for (Type t = type; found == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				found = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, parameters, null);
+			return renderMessages[key] = found;
 		}
 
 		public void AddCommandBuffer(CameraEvent evt, CommandBuffer buffer) {
