@@ -83,6 +83,21 @@ public class StartTests
 		Assert.True(GameAnalytics.ErrorEvents.Count > before);
 	}
 
+	[Theory]
+	[InlineData("TAIL POSE", "I don't know what \"POSE\" is")]
+	[InlineData("TAIL 5", "It doesn't make sense to use \"5\" here, it should be a Position")]
+	[InlineData("SWIM HUH", "I don't know what \"HUH\" is")]
+	[InlineData("OOPS", "I don't know a behaviour called \"FLY AWAY\"")]
+	public void RuntimeErrorsOfRunningCodeReachTheLog(string line, string message)
+	{
+		Start();
+		BehaviourMemory.SaveFunction("OOPS", "FLY AWAY", new string[0]);
+		Type(line);
+		Run(0.5f);
+		Assert.Equal(LogEntryType.error, Log.latestEntry.Type);
+		Assert.Equal(message, Log.latestEntry.Text);
+	}
+
 	[Fact]
 	public void F7AndF5FadeTheConsoleButLinesAreStillTaken()
 	{
