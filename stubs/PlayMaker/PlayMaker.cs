@@ -35,7 +35,6 @@ namespace HutongGames.PlayMaker
 
 	public abstract class NamedVariable
 	{
-		public string Name;
 	}
 
 	public class FsmString : NamedVariable

@@ -3,36 +3,28 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 	public static class Input {
-		static HashSet<KeyCode> pending = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(),
-			released = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+		static HashSet<KeyCode> pending = new HashSet<KeyCode>(), held = new HashSet<KeyCode>();
 
-		/// <summary>The keys are held during the next RunFrame (GetKey and GetKeyDown true), and GetKeyUp is true the frame after.</summary>
+		/// <summary>The keys are held during the next RunFrame (GetKey and GetKeyDown true).</summary>
 		public static void PressForFrame(params KeyCode[] keys) {
 			foreach (var k in keys) pending.Add(k);
 		}
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return held.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 
 		internal static void BeginFrame() {
-			up = released;
-			released = new HashSet<KeyCode>();
 			held = pending;
 			pending = new HashSet<KeyCode>();
 		}
 
 		internal static void EndFrame() {
-			released = held;
 			held = new HashSet<KeyCode>();
-			up = new HashSet<KeyCode>();
 		}
 
 		internal static void Reset() {
 			pending = new HashSet<KeyCode>();
 			held = new HashSet<KeyCode>();
-			released = new HashSet<KeyCode>();
-			up = new HashSet<KeyCode>();
 		}
 	}
 }

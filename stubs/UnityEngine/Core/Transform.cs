@@ -18,10 +18,6 @@ namespace UnityEngine {
 			set { SetParent(value, true); }
 		}
 
-		public Transform root {
-			get { Transform t = this; while (t.parentInternal != null) t = t.parentInternal; return t; }
-		}
-
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
@@ -111,8 +107,6 @@ namespace UnityEngine {
 			if (relativeTo == Space.Self) localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
 			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
 		}
-
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
 			Vector3 dir = worldPosition - position;

@@ -23,8 +23,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int length => m_Keys.Length;
-
 		public float Evaluate(float time)
 		{
 			int n = m_Keys.Length;
@@ -53,12 +51,6 @@ namespace UnityEngine
 			if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
 			float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-
-		// A flat line at value between the two times.
-		public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, value), new Keyframe(timeEnd, value));
 		}
 	}
 }

@@ -12,20 +12,6 @@ namespace UnityEngine
 
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
 
-		public Vector3 size { get => extents * 2f; set => extents = value * 0.5f; }
-		public Vector3 min => center - extents;
-		public Vector3 max => center + extents;
-
-		// Grows the box so that it holds the point.
-		public void Encapsulate(Vector3 point)
-		{
-			Vector3 lo = min, hi = max;
-			lo = new Vector3(Math.Min(lo.x, point.x), Math.Min(lo.y, point.y), Math.Min(lo.z, point.z));
-			hi = new Vector3(Math.Max(hi.x, point.x), Math.Max(hi.y, point.y), Math.Max(hi.z, point.z));
-			center = (lo + hi) * 0.5f;
-			extents = (hi - lo) * 0.5f;
-		}
-
 		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", center, extents);
 	}
 }

@@ -102,8 +102,6 @@ namespace UnityEngine
 			return FromBasis(r, u, f);
 		}
 
-		public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
-
 		// Quaternion of the rotation matrix with columns r, u, f.
 		static Quaternion FromBasis(Vector3 r, Vector3 u, Vector3 f)
 		{

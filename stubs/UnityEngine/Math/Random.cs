@@ -62,8 +62,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0);
-
 		// Uniformly distributed rotation (Shoemake's method).
 		public static Quaternion rotationUniform
 		{

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Ray (Unity engine, not available here): an origin and a normalised direction.
-using System;
 
 namespace UnityEngine
 {
@@ -10,9 +9,7 @@ namespace UnityEngine
 		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; m_Direction = direction.normalized; }
 
 		public Vector3 origin { get; set; }
-		public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
-
-		public Vector3 GetPoint(float distance) => origin + m_Direction * distance;
+		public Vector3 direction { get => m_Direction; }
 
 		public override string ToString() => "Origin: " + origin + ", Dir: " + m_Direction;
 	}

@@ -4,13 +4,10 @@ using System.Collections.Generic;
 namespace UnityEngine {
 	public class Animator : Behaviour {
 		public readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-		public readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 		/// <summary>Triggers set and not yet consumed.</summary>
 		public readonly HashSet<string> triggers = new HashSet<string>();
 
 		public void SetFloat(string name, float value) { floats[name] = value; }
-		public float GetFloat(string name) { float v; return floats.TryGetValue(name, out v) ? v : 0; }
-		public void SetBool(string name, bool value) { bools[name] = value; }
 		public void SetTrigger(string name) { triggers.Add(name); }
 	}
 

@@ -8,10 +8,8 @@ namespace UnityEngine {
 	public class AudioSource : AudioBehaviour {
 		public AudioClip clip;
 		public float volume = 1;
-		public float pitch = 1;
 		public float spatialBlend = 0;
 		public float time = 0;
-		public bool loop = false;
 		public bool isPlaying { get; private set; }
 		/// <summary>Clips started with PlayOneShot, in order.</summary>
 		public readonly List<AudioClip> oneShots = new List<AudioClip>();
@@ -24,6 +22,5 @@ namespace UnityEngine {
 	}
 
 	public class AudioClip : Object {
-		public float length;
 	}
 }

@@ -16,7 +16,6 @@ namespace UnityEngine {
 		public bool isPlaying { get; private set; }
 		/// <summary>Every particle ever emitted (also those dropped at the maximum).</summary>
 		public int emittedCount { get; private set; }
-		public int particleCount { get { Expire(); return particles.Count; } }
 
 		public MainModule main { get { return new MainModule(this); } }
 		public EmissionModule emission { get { return new EmissionModule(this); } }
@@ -76,7 +75,7 @@ namespace UnityEngine {
 			readonly ParticleSystem ps;
 			internal MainModule(ParticleSystem ps) { this.ps = ps; }
 
-			public int maxParticles { get { return ps._maxParticles; } set { ps._maxParticles = value; } }
+			public int maxParticles { get { return ps._maxParticles; } }
 			public MinMaxCurve startLifetime { get { return ps._startLifetime; } set { ps._startLifetime = value; } }
 			public MinMaxCurve startSize { get { return ps._startSize; } set { ps._startSize = value; } }
 			public MinMaxCurve startSpeed { get { return ps._startSpeed; } set { ps._startSpeed = value; } }
@@ -87,7 +86,7 @@ namespace UnityEngine {
 			internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
 
 			public bool enabled { get { return ps.emissionEnabled; } set { ps.emissionEnabled = value; } }
-			public MinMaxCurve rateOverTime { get { return ps._rateOverTime; } set { ps._rateOverTime = value; } }
+			public MinMaxCurve rateOverTime { get { return ps._rateOverTime; } }
 
 			public void SetBursts(Burst[] bursts) { ps.bursts = (Burst[])bursts.Clone(); }
 		}
@@ -97,7 +96,7 @@ namespace UnityEngine {
 			internal ShapeModule(ParticleSystem ps) { this.ps = ps; }
 
 			public bool enabled { get { return ps.shapeEnabled; } set { ps.shapeEnabled = value; } }
-			public Vector3 scale { get { return ps.shapeScale; } set { ps.shapeScale = value; } }
+			public Vector3 scale { get { return ps.shapeScale; } }
 		}
 	}
 }

@@ -5,6 +5,5 @@ namespace UnityEngine {
 		public float distance;
 		public Vector3 normal;
 		public Vector3 point;
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 }

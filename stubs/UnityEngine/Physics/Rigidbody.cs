@@ -18,7 +18,6 @@ namespace UnityEngine {
 
 		public float mass { get { return _mass; } set { _mass = value > 1e-7f ? value : 1e-7f; } }
 
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public Vector3 worldCenterOfMass { get { return transform.position + transform.rotation * centerOfMass; } }
 

@@ -9,7 +9,6 @@ namespace UnityEngine {
 		static Camera mainOverride;
 
 		public float fieldOfView = 60;
-		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000;
 		public RenderTexture targetTexture;
 		public DepthTextureMode depthTextureMode = DepthTextureMode.None;

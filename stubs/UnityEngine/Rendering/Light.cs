@@ -2,6 +2,5 @@
 namespace UnityEngine {
 	public class Light : Behaviour {
 		public float intensity = 1;
-		public Color color = Color.white;
 	}
 }

@@ -26,12 +26,6 @@ namespace UnityEngine {
 			textures = new Dictionary<string, Texture>(source.textures);
 		}
 
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-
-		public bool HasProperty(string name) {
-			return colors.ContainsKey(name) || floats.ContainsKey(name) || vectors.ContainsKey(name) || matrices.ContainsKey(name) || textures.ContainsKey(name);
-		}
-
 		public void SetColor(string name, Color value) { colors[name] = value; }
 		public void SetFloat(string name, float value) { floats[name] = value; }
 		public void SetVector(string name, Vector4 value) { vectors[name] = value; }
@@ -40,8 +34,5 @@ namespace UnityEngine {
 
 		public Color GetColor(string name) { Color v; return colors.TryGetValue(name, out v) ? v : default(Color); }
 		public float GetFloat(string name) { float v; return floats.TryGetValue(name, out v) ? v : 0; }
-		public Vector4 GetVector(string name) { Vector4 v; return vectors.TryGetValue(name, out v) ? v : default(Vector4); }
-		public Matrix4x4 GetMatrix(string name) { Matrix4x4 v; return matrices.TryGetValue(name, out v) ? v : default(Matrix4x4); }
-		public Texture GetTexture(string name) { Texture v; return textures.TryGetValue(name, out v) ? v : null; }
 	}
 }

@@ -10,7 +10,6 @@ namespace UnityEngine {
 		public void SetFloat(string name, float value) { floats[name] = value; }
 
 		public Color GetColor(string name) { Color v; return colors.TryGetValue(name, out v) ? v : default(Color); }
-		public float GetFloat(string name) { float v; return floats.TryGetValue(name, out v) ? v : 0; }
 
 		/// <summary>Replaces this block's values with a copy of source's (empty when source is null).</summary>
 		internal void CopyFrom(MaterialPropertyBlock source) {

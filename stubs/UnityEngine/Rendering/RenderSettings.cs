@@ -5,9 +5,5 @@ namespace UnityEngine {
 	public static class RenderSettings {
 		public static Color ambientLight;
 		public static AmbientMode ambientMode = AmbientMode.Skybox;
-		public static bool fog;
-		public static Color fogColor;
-		public static float fogDensity;
-		public static FogMode fogMode = FogMode.ExponentialSquared;
 	}
 }

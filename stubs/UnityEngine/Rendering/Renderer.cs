@@ -4,7 +4,6 @@ namespace UnityEngine {
 		Material instance;
 		MaterialPropertyBlock block;
 
-		public bool enabled = true;
 		public Material sharedMaterial;
 
 		/// <summary>This renderer's own copy of the shared material, made on first use (as Unity does in play).</summary>

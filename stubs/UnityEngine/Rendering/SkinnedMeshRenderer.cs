@@ -7,10 +7,5 @@ namespace UnityEngine {
 		readonly Dictionary<int, float> blendShapeWeights = new Dictionary<int, float>();
 
 		public void SetBlendShapeWeight(int index, float value) { blendShapeWeights[index] = value; }
-
-		public float GetBlendShapeWeight(int index) {
-			float v;
-			return blendShapeWeights.TryGetValue(index, out v) ? v : 0;
-		}
 	}
 }
