@@ -12,7 +12,7 @@ using UnityEngine;
 public static partial class WorldScene
 {
 	/// <summary>The AI whale's behaviour, repeated after each quiet spell.</summary>
-	public const string AiWhaleBehaviour = "TAIL UP\nTAIL DOWN";
+	public const string AiWhaleBehaviour = "JAW OPEN\nJAW CLOSE";
 
 	/// <summary>Templates (prefabs) of the world: active objects under this inactive holder.</summary>
 	static Transform templates;
@@ -112,6 +112,7 @@ public static partial class WorldScene
 		GameObject whale = StartScene.BuildWhale(whaleName, false);
 		whale.SetActive(false);
 		whale.transform.position = position;
+		whale.transform.rotation = Quaternion.LookRotation(StartScene.Whale.transform.position - position, Vector3.up);
 		whale.AddComponent<ViewTarget>().TargetName = whaleName;
 		whale.AddComponent<WhaleAutomated>()
 			.Set("whaleMind", whale.GetComponent<WhaleCodeInterpreter>())

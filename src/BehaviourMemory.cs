@@ -51,9 +51,8 @@ public class BehaviourMemory : MonoBehaviour {
 
 	private void SaveFunctionInternal(string name, string function, string[] parametersSigniture) {
 		string cleanFunctionName = FunctionData.CleanFunctionName(name);
-		// Matches any stored name that starts with the new name, so saving "MOVE" overwrites
-		// "MOVEFAST" if that comes first.
-		int index = functions.FindIndex(fd => fd.Name.StartsWith(cleanFunctionName));
+		// Saving under a stored name overwrites that behaviour.
+		int index = functions.FindIndex(fd => fd.Name == cleanFunctionName);
 		if (index != -1) {
 			functions[index].BracedFunctionCode = function;
 			functions[index].ParametersSigniture = parametersSigniture;

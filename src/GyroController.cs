@@ -37,7 +37,7 @@ public class GyroController : MonoBehaviour {
 	bool toggle;
 
 	[SerializeField][Multiline(5)]
-	string directionTextPreFormatted = "<u><b><size=60>DIRECTION</size><color=#00000000>_________________</color></b></u>\n{0}\n{1} DEG";
+	string directionTextPreFormatted = "<u><b><size=60>DIRECTION</size><color=#00000000>_________________</color></b></u>\n{0}\n{2} DEG";
 
 	[SerializeField][Multiline(5)]
 	string tiltTextPreFormatted = "<u><b><size=60>TILT</size><color=#00000000>_________________</color></b></u>\n{0}\n{1} DEG";

@@ -741,10 +741,10 @@ static public class Keywords
             int dirIndex = (int)dir;
             float centreAngle = (float)dirIndex / (float)CompassDirectionCount * 360f;
             float rangeOfAngle = 360f / compassDirectionArray.Count;
-            float halfRangeOfAngle = rangeOfAngle;
+            float halfRangeOfAngle = rangeOfAngle / 2f;
 
             // The band is centreAngle ± halfRangeOfAngle. With 16 directions rangeOfAngle is 22.5,
-            // so East (centre 90) covers 67.5 to 112.5 and North covers -22.5 to 22.5.
+            // so East (centre 90) covers 78.75 to 101.25 and North covers -11.25 to 11.25.
             var full = new VariableEntry { keyword = dir.Keyword(), variable = new Variable(Variable.Context.AngleAbsoluteDirection, centreAngle - halfRangeOfAngle, centreAngle + halfRangeOfAngle) };
             yield return full;
 
@@ -1226,14 +1226,13 @@ static public class Keywords
     }
 
     /// <summary>
-    /// Tries prefixes of 1, 2, 3 and more words and returns at the first one that is a key, so the
-    /// shortest matching prefix wins. A multi-word keyword is reached only when none of its shorter
-    /// leading word groups is a keyword itself. The returned list is the one stored in the library,
-    /// not a copy.
+    /// Tries prefixes from the most words down to one and returns at the first one that is a key, so
+    /// the longest matching prefix wins ("SOUTH EAST" before "SOUTH"). The returned list is the one
+    /// stored in the library, not a copy.
     /// </summary>
     static IEnumerable<Variable> GetVariablesFromKeyWord(TokenisedString tokeniser, out string parsedVariableName)
     {
-        for (int i = 1; i <= KeywordVariableLibrary.maxNumberOfWordsInAllKeywords && i <= tokeniser.TokensRemaining; i++)
+        for (int i = Mathf.Min(KeywordVariableLibrary.maxNumberOfWordsInAllKeywords, tokeniser.TokensRemaining); i >= 1; i--)
         {
             string testCandidate = tokeniser.PeekTokens(i);
 

@@ -17,6 +17,8 @@ public class QueueDotsImage : MonoBehaviour
         if (Application.isPlaying)
         {
             WhalePlayer.PlayerInstance.Mind.OnFunctionQueued += Mind_OnFunctionQueued;
+            WhalePlayer.PlayerInstance.Mind.OnFunctionEntered += Mind_OnFunctionQueued;
+            WhalePlayer.PlayerInstance.Mind.OnClearAllCommands += () => units = 0;
         }
     }
 

@@ -88,7 +88,7 @@ public class TutorialPrototype : MonoBehaviour
 			Message ("Type BODY EXTREME DOWN.");
 
 			yield return WaitFor (new [] { "BODY EXTREME DOWN" }, bodyPartPosition: new [] {
-				new BodyPartPosition () { bodyPart = BodyPart.Body, position = Position.Up }
+				new BodyPartPosition () { bodyPart = BodyPart.Body, position = Position.VeryDown }
 			});
 			yield return ExpireLatest ();
 

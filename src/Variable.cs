@@ -598,20 +598,20 @@ public class Variable
         {
             CalcNormalisedAngleValues(other);
             
-            // Clockwise means this value sits below other's after normalising, so a smaller
-            // normalised angle counts as clockwise of a larger one.
-            float thisValue = Type == ValueType.RangedValue ? ThisMax : ThisValue;
-            float otherValue = other.Type == ValueType.RangedValue ? OtherMin : OtherValue;
-            return thisValue < otherValue;
+            // Clockwise means this value sits above other's after normalising, as the compass
+            // counts clockwise from North.
+            float thisValue = Type == ValueType.RangedValue ? ThisMin : ThisValue;
+            float otherValue = other.Type == ValueType.RangedValue ? OtherMax : OtherValue;
+            return thisValue > otherValue;
         }
 
         bool IsAntiClockwiseOf_Angular_Ranged_Value(Variable other)
         {
             CalcNormalisedAngleValues(other);
             
-            float thisValue = Type == ValueType.RangedValue ? ThisMin : ThisValue;
-            float otherValue = other.Type == ValueType.RangedValue ? OtherMax : OtherValue;
-            return thisValue > otherValue;
+            float thisValue = Type == ValueType.RangedValue ? ThisMax : ThisValue;
+            float otherValue = other.Type == ValueType.RangedValue ? OtherMin : OtherValue;
+            return thisValue < otherValue;
         }
     #endregion
 

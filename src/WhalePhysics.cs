@@ -940,7 +940,7 @@ public class WhalePhysics : MonoBehaviour
             var oldForwardVelocity = ForwardVelocity;
             var newForwardVelocity = oldForwardVelocity+oldForwardVelocity.normalized*transferRate;
             if (doVelocityTransfer)
-                rigidBody.velocity = forwardVelocityRemainder + ForwardVelocity;
+                rigidBody.velocity = forwardVelocityRemainder + newForwardVelocity;
         }
         // Angular drag
         for (int i = 0; i < 3; ++i) {

@@ -109,4 +109,22 @@ public class LanguageTokensTests
 		mind.currentFrameStack.Add(frame);
 		Assert.Equal(expected, mind.EvaluateBooleanCondition(BooleanCondition.ParseSingle(text, true)));
 	}
+
+	[Theory]
+	[InlineData(Variable.Context.AngleAbsoluteDirection, 135, "X IS SOUTH EAST", ConditionResult.True)]
+	[InlineData(Variable.Context.AngleAbsoluteDirection, 70, "X IS EAST", ConditionResult.False)]
+	[InlineData(Variable.Context.AngleAbsoluteDirection, 70, "X IS ENE", ConditionResult.True)]
+	[InlineData(Variable.Context.AngleAbsoluteDirection, 90, "X IS RIGHT OF NORTH", ConditionResult.True)]
+	[InlineData(Variable.Context.AngleAbsoluteDirection, 90, "X IS LEFT OF NORTH", ConditionResult.False)]
+	[InlineData(Variable.Context.AngleAbsoluteTilt, 60, "X > STRAIGHT", ConditionResult.True)]
+	[InlineData(Variable.Context.AngleAbsoluteTilt, 60, "X < STRAIGHT", ConditionResult.False)]
+	public void AngleConditionsTakeTheLongestKeywordAndTurnClockwise(Variable.Context context, float value, string text, ConditionResult expected)
+	{
+		PlayerLoop.Reset();
+		var mind = new GameObject("mind").AddComponent<WhaleCodeInterpreter>();
+		var frame = new Frame(null);
+		frame.SetVariable("x", new Variable(context, value));
+		mind.currentFrameStack.Add(frame);
+		Assert.Equal(expected, mind.EvaluateBooleanCondition(BooleanCondition.ParseSingle(text, true)));
+	}
 }

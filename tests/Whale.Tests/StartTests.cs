@@ -277,6 +277,15 @@ public class StartTests
 	}
 
 	[Fact]
+	public void SavingANameThatBeginsAnotherBehavioursNameKeepsBoth()
+	{
+		Start();
+		BehaviourMemory.SaveFunction("SW", "TAIL UP", new[] { "" });
+		Assert.Contains(BehaviourMemory.GetFunctionList(), f => f.Name == "SWIM" && f.BracedFunctionCode.Contains("LOOP"));
+		Assert.Contains(BehaviourMemory.GetFunctionList(), f => f.Name == "SW" && f.BracedFunctionCode == "TAIL UP");
+	}
+
+	[Fact]
 	public void EscapeWarnsOnceBeforeClosingAnUnnamedBehaviour()
 	{
 		Start();

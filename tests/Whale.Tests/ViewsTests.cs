@@ -214,13 +214,13 @@ public class ViewsTests
 		Run(2.5f);
 		Assert.Equal(1, direction.color.a);
 		Assert.Equal(1, roll.color.a);
-		Assert.EndsWith("\nNORTH\nN DEG", direction.text);
+		Assert.EndsWith("\nNORTH\n0 DEG", direction.text);
 
 		// Nose 10 degrees up, facing east, rolled onto the left side.
 		StartScene.Whale.GetComponent<Rigidbody>().isKinematic = true;
 		Whale.rotation = Quaternion.Euler(350, 90, 270);
 		Type("HIDE TILT");
-		Assert.EndsWith("\nEAST\nE DEG", direction.text);
+		Assert.EndsWith("\nEAST\n90 DEG", direction.text);
 		Assert.EndsWith("\n" + Keywords.GetTiltDescription(10) + "\n10 DEG", tilt.text);
 		Assert.EndsWith("\n" + Keywords.GetRollDescription(-90) + "\n-90 DEG", roll.text);
 		Run(1.5f);
@@ -268,15 +268,18 @@ public class ViewsTests
 		Assert.Contains(">     TAIL DOWN", history);
 		Assert.Contains(">     TAIL UP", Object.FindObjectsOfType<HistoryLine>().Where(l => l.Highlit).Select(l => l.GetComponentInChildren<Text>().text));
 		var dots = Object.FindObjectOfType<QueueDotsImage>();
-		Assert.Equal(1, dots.units);
-		Assert.Equal(20, dots.GetComponent<RectTransform>().sizeDelta.x);
+		Assert.Equal(0, dots.units);
 
 		for (int i = 0; i < 300 && Shown("Queue Running").Single().Trim() != "TAIL DOWN"; i++) Run(1 / 60f);
 		Assert.Equal("TAIL UP", Shown("Queue Done 1").Single().Trim());
 		Assert.Equal(3, Field<int>(Field<MiniMapTexture>(drawer, "miniMapTexture"), "currentLine"));
 
+		Type("HALT");
+		Run(1 / 60f);
+		Assert.Equal(20, dots.GetComponent<RectTransform>().sizeDelta.x);
 		Type("STOP");
 		Run(1);
+		Assert.Equal(0, dots.GetComponent<RectTransform>().sizeDelta.x);
 		Assert.Empty(Shown("Queue Running"));
 		Assert.Empty(Shown("Block Condition"));
 		Assert.Empty(Shown("MiniMap Name"));

@@ -24,7 +24,7 @@ namespace HutongGames.PlayMaker.Actions
 			ViewTarget t2 = ViewTarget.Find(target2.Value);
 
 			if (t1 == null || t2 == null) {
-				Fsm.Event(isLessThanRangeEvent);
+				Fsm.Event(couldNotFindTarget);
 				Finish();
 				return;
 			}
