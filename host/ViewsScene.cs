@@ -98,7 +98,9 @@ public static class ViewsScene
 		var underWater = rig.AddComponent<EnableBasedOnDepth>();
 		underWater.toActivate = waterParticles.gameObject;
 		underWater.aboveWaterIsEnabled = false;
-		look.gameObject.AddComponent<CameraLookCommands>().cams = new[] { camera };
+		var lookCommands = look.gameObject.AddComponent<CameraLookCommands>();
+		lookCommands.cams = new[] { camera };
+		lookCommands.upAngleOnCameraButtonPress = -25;
 
 		var boatMaterial = new Material((Shader)null) { name = "Boat" };
 		GameObject boat = Root(new GameObject("Boat"));

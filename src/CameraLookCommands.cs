@@ -370,7 +370,7 @@ public class CameraLookCommands : MonoBehaviour
 
         if(alwaysLookUp)
         {
-            targetAzmuthRotation = 90;
+            targetAzmuthRotation = -90;
         }
 
         // The pitch overrides above take effect even while a target is being tracked.

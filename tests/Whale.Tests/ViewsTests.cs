@@ -106,14 +106,14 @@ public class ViewsTests
 		Scene.Build();
 		Run(0.2f);
 		for (int i = 0; i < 60; i++) Type("[F5]");
-		Assert.True(Pitch(Look.transform) > 10);
+		Assert.True(Pitch(Look.transform) < -10);
 
 		Type("[F6]");
 		Run(1.5f);
-		Assert.True(Pitch(Look.transform) > 45);
+		Assert.True(Pitch(Look.transform) < -45);
 		Type("[F6]");
 		Run(2);
-		Assert.True(Pitch(Look.transform) < 30);
+		Assert.True(Pitch(Look.transform) > -30);
 
 		Camera sky = Object.FindObjectOfType<SkyMapSwitcher>().GetComponent<Camera>();
 		Assert.Equal(60, sky.fieldOfView);
