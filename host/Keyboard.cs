@@ -11,12 +11,13 @@ public static class Keyboard
 	public static void Type(string line)
 	{
 		string trimmed = line.Trim();
-		if (trimmed.Length > 2 && trimmed[0] == '[' && trimmed[trimmed.Length - 1] == ']') {
-			KeyCode[] keys = trimmed.Substring(1, trimmed.Length - 2).Split('+')
-				.Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k.Trim(), true)).ToArray();
+		KeyCode key;
+		string[] names = trimmed.Length > 2 && trimmed[0] == '[' && trimmed[trimmed.Length - 1] == ']' ? trimmed.Substring(1, trimmed.Length - 2).Split('+') : new string[0];
+		if (names.Length > 0 && names.All(k => Enum.TryParse(k.Trim(), true, out key))) {
+			KeyCode[] keys = names.Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k.Trim(), true)).ToArray();
 			Input.PressForFrame(keys);
-			foreach (KeyCode key in keys) {
-				string name = FieldKeyName(key);
+			foreach (KeyCode pressed in keys) {
+				string name = FieldKeyName(pressed);
 				if (name != null && InputField.Focused != null) InputField.Focused.ProcessEvent(Event.KeyboardEvent(name));
 			}
 			return;
