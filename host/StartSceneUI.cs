@@ -229,7 +229,7 @@ public static partial class StartScene
 		return new List<FunctionData> {
 			new FunctionData {
 				Name = "EMERGENCY BREACH", Editable = false, ParametersSigniture = new string[0],
-				BracedFunctionCode = "STOPWHEN DEPTH IS SURFACE {\nWHILE TRUE {\nIF TILT IS HALF UP {\nBODY STRAIGHT\n} ELSE IF TILT IS ALMOST UP {\nBODY DOWN\n} ELSE IF TILT IS UP {\nBODY DOWN\n} ELSE {\nBODY VERY UP\n}\nTAIL UP\nTAIL DOWN\n}\n}\nRESET\nINHALE"
+				BracedFunctionCode = "STOPWHEN DEPTH IS ABOVE SURFACE {\nWHILE TRUE {\nIF TILT IS HALF UP {\nBODY STRAIGHT\n} ELSE IF TILT IS ALMOST UP {\nBODY DOWN\n} ELSE IF TILT IS UP {\nBODY DOWN\n} ELSE {\nBODY VERY UP\n}\nTAIL UP\nTAIL DOWN\n}\n}\nRESET\nWAIT\nWAIT\nINHALE"
 			},
 			new FunctionData {
 				Name = "APPROACH", Editable = false, ParametersSigniture = new[] { "TARGET" },

@@ -247,6 +247,7 @@ public class StartTests
 		Assert.Equal("Behaviour Name", InputField.Focused.name);
 		Type("dance", "times", "loop times", "    tail up");
 		Assert.Equal("Behaviour Code", InputField.Focused.name);
+		Assert.Equal("DANCE", ScreenPrinter.Shown("Behaviour Name Text"));
 		foreach (char c in "    ta") InputField.Focused.ProcessEvent(UnityEngine.Event.KeyboardEvent(c.ToString()));
 		Run(0.1f);
 		Assert.Contains("<color=#0000004f>TA</color>IL", ScreenPrinter.Shown("Autocomplete Text"));
@@ -374,6 +375,18 @@ public class StartTests
 		Assert.Equal("EMERGENCY BREACH", Mind.currentFrameStack.Last().Function.functionName.ToUpper());
 		Assert.Empty(Mind.nextCommandsQueue);
 		Assert.DoesNotContain(Mind.currentFrameStack, f => f.Function.functionName == "SWIM");
+	}
+
+	[Fact]
+	public void EmergencyBreachSurfacesAndTakesAFullBreath()
+	{
+		Start();
+		Whale.transform.position = new Vector3(0, -8, 0);
+		Physics.AirInLungs = 0.3f;
+		Type("EMERGENCY BREACH");
+		Run(16);
+		Assert.Empty(Mind.currentFrameStack);
+		Assert.Equal(1, Physics.AirInLungs);
 	}
 
 	[Fact]

@@ -189,6 +189,7 @@ namespace UnityEngine.UI
 		{
 			if (newText == m_Text) return;
 			m_Text = newText;
+			if (textComponent != null) textComponent.text = m_Text;
 			caret = Math.Min(caret, m_Text.Length);
 			anchor = Math.Min(anchor, m_Text.Length);
 			m_DrawStart = 0;
