@@ -211,7 +211,7 @@ public class WhalePlayer : MonoBehaviour
     /// </summary>
     private void OnAirLevelsDangerouslyLow()
     {
-        if (Mind.currentFrameStack.Count > 0 && Mind.currentFrameStack[Mind.currentFrameStack.Count - 1].Function.functionName.ToUpper()=="EMERGENCY BREACH" || 
+        if (Mind.currentFrameStack.Count > 0 && Mind.currentFrameStack[0].Function.functionName.ToUpper()=="EMERGENCY BREACH" || 
             Mind.nextCommandsQueue.Count > 0 && Mind.nextCommandsQueue[0].functionName.ToUpper() == "EMERGENCY BREACH")
         {
 			// The running breach is the top of the frame stack; only the front of the queue is

@@ -378,6 +378,19 @@ public class StartTests
 	}
 
 	[Fact]
+	public void ABreachTypedByThePlayerIsNotClearedAndForcedAgain()
+	{
+		Start();
+		Whale.transform.position = new Vector3(0, -30, 0);
+		Physics.AirInLungs = 0.05f;
+		int clears = 0;
+		Mind.OnClearAllCommands += () => clears++;
+		Type("EMERGENCY BREACH");
+		Run(6);
+		Assert.Equal(0, clears);
+	}
+
+	[Fact]
 	public void EmergencyBreachSurfacesAndTakesAFullBreath()
 	{
 		Start();
