@@ -27,6 +27,8 @@ public class RollingQueue
 
     public void CleanRecent()
     {
+        // The top-level call has ended, so no line is still running: its open blocks are popped.
+        queueUID = string.Empty;
         CheckBlockDepth();
         ClearFromQueue(rootID);
     }

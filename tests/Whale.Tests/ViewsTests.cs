@@ -286,6 +286,20 @@ public class ViewsTests
 		Assert.Equal(0, BlockStack.Count);
 	}
 
+	[Fact]
+	public void ABlockLeavesThePanelWhenItsBehaviourEndsByItself()
+	{
+		Scene.Build();
+		Run(0.2f);
+		BehaviourMemory.SaveFunction("DANCE", "LOOP 2 {\nTAIL UP\n}", new[] { "" });
+		Type("DANCE");
+		Run(0.5f);
+		Assert.Equal("LOOP 2", Shown("Block Condition").Single().Trim());
+		Run(4);
+		Assert.Empty(Shown("Block Condition"));
+		Assert.Equal(0, BlockStack.Count);
+	}
+
 	// ---------------------------------------------------------------- the rules the views rest on
 
 	[Fact]
