@@ -1,7 +1,7 @@
 // The keyboard of the start: a typed line goes into the focused input field and ends with Enter;
 // a line "[Key]" or "[Key+Key]" presses those KeyCodes for one frame.
 using System;
-using System.Linq;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Event = UnityEngine.Event;
@@ -11,14 +11,17 @@ public static class Keyboard
 	public static void Type(string line)
 	{
 		string trimmed = line.Trim();
-		KeyCode key;
 		string[] names = trimmed.Length > 2 && trimmed[0] == '[' && trimmed[trimmed.Length - 1] == ']' ? trimmed.Substring(1, trimmed.Length - 2).Split('+') : new string[0];
-		if (names.Length > 0 && names.All(k => Enum.TryParse(k.Trim(), true, out key))) {
-			KeyCode[] keys = names.Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k.Trim(), true)).ToArray();
-			Input.PressForFrame(keys);
+		var keys = new List<KeyCode>();
+		foreach (string name in names) {
+			KeyCode key;
+			if (Enum.TryParse(name.Trim(), true, out key)) keys.Add(key);
+		}
+		if (names.Length > 0 && keys.Count == names.Length) {
+			Input.PressForFrame(keys.ToArray());
 			foreach (KeyCode pressed in keys) {
-				string name = FieldKeyName(pressed);
-				if (name != null && InputField.Focused != null) InputField.Focused.ProcessEvent(Event.KeyboardEvent(name));
+				string fieldKey = FieldKeyName(pressed);
+				if (fieldKey != null && InputField.Focused != null) InputField.Focused.ProcessEvent(Event.KeyboardEvent(fieldKey));
 			}
 			return;
 		}
