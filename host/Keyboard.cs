@@ -1,7 +1,8 @@
 // The keyboard of the start: a typed line goes into the focused input field and ends with Enter;
-// a line "[Key]" or "[Key+Key]" presses those KeyCodes for one frame.
+// a line "[Key]" or "[Key+Key]" presses those KeyCodes for one frame, "[Key] 2" holds them for two seconds.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using Event = UnityEngine.Event;
@@ -11,14 +12,16 @@ public static class Keyboard
 	public static void Type(string line)
 	{
 		string trimmed = line.Trim();
-		string[] names = trimmed.Length > 2 && trimmed[0] == '[' && trimmed[trimmed.Length - 1] == ']' ? trimmed.Substring(1, trimmed.Length - 2).Split('+') : new string[0];
+		int close = trimmed.IndexOf(']');
+		float seconds = 0;
+		string[] names = close > 1 && trimmed[0] == '[' && (close == trimmed.Length - 1 || float.TryParse(trimmed.Substring(close + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) ? trimmed.Substring(1, close - 1).Split('+') : new string[0];
 		var keys = new List<KeyCode>();
 		foreach (string name in names) {
 			KeyCode key;
 			if (Enum.TryParse(name.Trim(), true, out key)) keys.Add(key);
 		}
 		if (names.Length > 0 && keys.Count == names.Length) {
-			Input.PressForFrame(keys.ToArray());
+			Input.PressForFrames(Math.Max(1, (int)Math.Round(seconds / Program.FrameTime)), keys.ToArray());
 			foreach (KeyCode pressed in keys) {
 				string fieldKey = FieldKeyName(pressed);
 				if (fieldKey != null && InputField.Focused != null) InputField.Focused.ProcessEvent(Event.KeyboardEvent(fieldKey));

@@ -162,8 +162,10 @@ public static partial class StartScene
 		physics.Set("flipperVeryOrientationTorque", Flat(25000));
 		physics.Set("flippersTiltTorque", Flat(12500));
 		physics.Set("flippersVeryTiltTorque", Flat(25000));
-		// A bent body turns the whale while the tail strokes down: torque per m/s of forward speed.
-		physics.Set("bodyTorqueAtFullUpDownBend", new AffectorInfo { ForcePerVelocity = new Vector3(-5000, 0, 0) });
+		// A bent body turns the whale while the tail strokes down: torque per m/s of forward speed. Up/down
+		// beats the righting at the surface (BODY VERY DOWN and four strokes dive below 3 m); the pitch drag
+		// below keeps the turn under water to about 15 degrees a second, so the whale does not loop over.
+		physics.Set("bodyTorqueAtFullUpDownBend", new AffectorInfo { ForcePerVelocity = new Vector3(-50000, 0, 0) });
 		physics.Set("bodyTorqueAtFullLeftRightBend", new AffectorInfo { ForcePerVelocity = new Vector3(0, 5000, 0) });
 		physics.Set("flipperTorqueAtFullUpDownTilt", new AffectorInfo());
 		physics.Set("flipperForceAtFullUpDownTilt", new AffectorInfo());
@@ -172,7 +174,7 @@ public static partial class StartScene
 		physics.Set("linearDragBackwardsFactor", 10000f);
 		physics.Set("linearDragMovingFactor", 2500f);
 		physics.Set("linearDragPower", 2f);
-		physics.Set("angularDragFactor", new Vector3(50000, 50000, 50000));
+		physics.Set("angularDragFactor", new Vector3(250000, 50000, 50000));
 		physics.Set("angularDragPower", 1f);
 		physics.Set("velocityTransferedForwardPerSecondByAngle", AnimationCurve.Linear(0, 0.1f, 180, 0.1f));
 

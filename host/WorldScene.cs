@@ -92,7 +92,7 @@ public static partial class WorldScene
 		if (conversation) {
 			conversable.defaultMode = Conversable.Mode.conversation;
 			var talk = go.AddComponent<Conversation>();
-			go.GetComponent<PlayMakerFSM>().Actions.Add(new ConversationSay { conversation = talk, line = "Click click! Hello, big one!" });
+			go.GetComponent<PlayMakerFSM>().Fsm.StartState.Actions.Add(new ConversationSay { conversation = talk, line = "Click click! Hello, big one!" });
 		}
 		else {
 			conversable.defaultMode = Conversable.Mode.question;
@@ -171,7 +171,8 @@ public static partial class WorldScene
 	/// <summary>
 	/// TutorialManager with two tutorials: the movement tutorial (TutorialPrototype), started by
 	/// TUTORIAL, and the shark tutorial (a PlayMaker FSM running TutorialMessage and
-	/// TargetToTargetDistanceEvent), started by SHARK TUTORIAL.
+	/// TargetToTargetDistanceEvent, whose NEAR leads to a state asking to say HELLO BRUCE), started by
+	/// SHARK TUTORIAL.
 	/// </summary>
 	static void BuildTutorials()
 	{
@@ -189,7 +190,11 @@ public static partial class WorldScene
 
 		GameObject shark = Child(holder.transform, "Shark Tutorial", Vector3.zero);
 		shark.SetActive(false);
-		shark.AddComponent<PlayMakerFSM>().Actions.AddRange(new FsmStateAction[] {
+		var sayHello = new FsmState();
+		sayHello.Actions.Add(new TutorialMessage { message = "Bruce is near. Say HELLO BRUCE.", messageDelayTime = 0.5f });
+		FsmState swimToBruce = shark.AddComponent<PlayMakerFSM>().Fsm.StartState;
+		swimToBruce.Transitions.Add("NEAR", sayHello);
+		swimToBruce.Actions.AddRange(new FsmStateAction[] {
 			new TutorialMessage { message = "Swim to Bruce the shark, then say HELLO BRUCE.", messageDelayTime = 0.5f },
 			new TargetToTargetDistanceEvent {
 				target1 = "player",

@@ -97,13 +97,13 @@ public class CodeAreasController : MonoBehaviour
                 // The name is trimmed to look up an existing function. func is null when there is
                 // none.
                 FunctionData func = BehaviourMemory.LoadFunction(behaviourEditor.BehaviourName.Trim());
+                bool unnamed = behaviourEditor.BehaviourName == "NEW BEHAVIOUR" || behaviourEditor.BehaviourName.Trim() == string.Empty;
 
                 // Escape needs two presses when there is a problem. The first press warns and sets
-                // CloseAttempted; the next press falls through to the else branch and saves. The
-                // checks run in this order: unnamed, then not editable, then overwrite.
-                if (!behaviourEditor.CloseAttempted &&
-                    (behaviourEditor.BehaviourName == "NEW BEHAVIOUR" ||
-                    behaviourEditor.BehaviourName.Trim() == string.Empty))
+                // CloseAttempted; the next press falls through to the else branch and closes, saving
+                // only after the overwrite warning. The checks run in this order: unnamed, then not
+                // editable, then overwrite.
+                if (!behaviourEditor.CloseAttempted && unnamed)
                 {
                     behaviourEditor.CloseAttempted = true;
 
@@ -132,9 +132,12 @@ public class CodeAreasController : MonoBehaviour
                 // Only reached on a press without a pending warning.
                 if(!behaviourEditor.CloseAttempted)
                 {
-                    Debug.Log("Saving function " + behaviourEditor.BehaviourName + "\n" + behaviourEditor.BehaviourCode);
+                    if (!unnamed && (func == null || func.Editable))
+                    {
+                        Debug.Log("Saving function " + behaviourEditor.BehaviourName + "\n" + behaviourEditor.BehaviourCode);
 
-                    BehaviourMemory.SaveFunction(behaviourEditor.BehaviourName, behaviourEditor.BehaviourCode, new string[] { behaviourEditor.ParameterName });
+                        BehaviourMemory.SaveFunction(behaviourEditor.BehaviourName, behaviourEditor.BehaviourCode, new string[] { behaviourEditor.ParameterName });
+                    }
 
                     if(OnBehaviourEditorExited != null)
                         OnBehaviourEditorExited(behaviourEditor.BehaviourName);

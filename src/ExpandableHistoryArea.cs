@@ -28,6 +28,7 @@ public class ExpandableHistoryArea : MonoBehaviour {
 		WhalePlayer.PlayerInstance.Mind.OnFunctionEntered    += Whale_OnFunctionAnything;
 		WhalePlayer.PlayerInstance.Mind.OnFunctionExited     += Whale_OnFunctionExited;
 		WhalePlayer.PlayerInstance.Mind.OnFunctionInstructionPointerChange += Whale_OnFunctionAnything;
+		WhalePlayer.PlayerInstance.Mind.OnClearAllCommands   += Whale_OnClearAllCommands;
 		foreach (Transform t in lineHolder.transform) {
 			Destroy(t.gameObject);
 		}
@@ -58,6 +59,15 @@ public class ExpandableHistoryArea : MonoBehaviour {
 		Refresh(queue, stack);
 	}
 
+	void Whale_OnClearAllCommands() {
+		// The cleared calls that were waiting leave the view; the ones that ran stay, shown as done.
+		foreach (var f in functions.FindAll((f) => f.lines[0].QueuePosition > 0)) {
+			functions.Remove(f);
+			f.DestroyAllLines();
+		}
+		Refresh(new List<CompiledFunction>(), new List<Frame>());
+	}
+
 	void Refresh(List<CompiledFunction> queue, List<Frame> stack) {
 		//clean up old functions
 		int queuePosBuildUp = 0;
@@ -85,7 +95,9 @@ public class ExpandableHistoryArea : MonoBehaviour {
 		}
 
 		//which function to use as starting point
-		int offset = stack.Count != 0 ? functions.FindIndex((f) => f.frame.Function.UniqueID == stack[stack.Count - 1].Function.UniqueID) : -1;
+		// With nothing running, the next queued function is the starting point, so those already run
+		// show as done.
+		int offset = stack.Count != 0 ? functions.FindIndex((f) => f.frame.Function.UniqueID == stack[stack.Count - 1].Function.UniqueID) : functions.Count - queue.Count;
 		// A stack top not in the list is put at the front so it always has lines to highlight.
 		if (offset == -1 && stack.Count != 0) {
 			var fhist = new FunctionMultiLine();

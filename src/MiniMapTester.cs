@@ -30,5 +30,18 @@ public class MiniMapTester : MonoBehaviour
 
     void DrawNext()
     {
+        // Starts over after the last saved behaviour.
+        if (!datas.MoveNext())
+        {
+            datas.Reset();
+            datas.MoveNext();
+        }
+
+        var function = new CompiledFunction(datas.Current, string.Empty);
+        drawer.Draw(
+            function.functionName,
+            (function.parameterSigniture.Length > 0) ? function.parameterSigniture[0] : string.Empty,
+            new MiniMapTexture(new MiniMapData(function.FormattedFunctionLines), miniMapOptions, 0),
+            rectTransform);
     }
 }

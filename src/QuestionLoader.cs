@@ -107,9 +107,7 @@ public static class QuestionLoader
 		string answer = "...";
 		speciesName = speciesName.ToLower();
 		name = name.ToLower();
-		// The whole question is only lower-cased here, while the codes were stored after
-		// CleanConversationCodeVariation, so text that needs further cleaning will not match here.
-		question = question.ToLower();
+		question = question.CleanConversationCodeVariation();
 
 		bool success = codes.TryGetValue(question, out string questionCode);
 		if (!success) {

@@ -314,8 +314,6 @@ public class WhaleCodeTester : MonoBehaviour {
                 passed++;
             }
         }
-        // Also written after a failure breaks the loop, so this text alone doesn't show that every
-        // check passed.
-        this.testingStatus = "All checks passed";
+        if (passed == count) this.testingStatus = "All checks passed";
     }
 }

@@ -283,6 +283,8 @@ public class WhalePlayer : MonoBehaviour
 
     private ConsoleCallbackResult ConsoleController_OnCoreCommandCall (string command, int timestamp)
     {
+        ConsoleCallbackCommand callbackResult = ConsoleCallbackCommand.NotHandled;
+
         // call relevant whale behaviour follow function
         if (command.ToUpper().StartsWith("FOLLOW"))
         {
@@ -295,10 +297,9 @@ public class WhalePlayer : MonoBehaviour
             if (autoWhale != null)
             {
                 StartCoroutine(WaitForTargetToStartFunction(autoWhale));
+                callbackResult = ConsoleCallbackCommand.Handled;
             }
         }
-
-        ConsoleCallbackCommand callbackResult = ConsoleCallbackCommand.NotHandled;
 
         // A fuzzy match, so near misspellings of "Stop" also clear every queued command.
         if (CommandTools.IsCloseToCommand(command, "Stop"))

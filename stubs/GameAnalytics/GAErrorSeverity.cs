@@ -1,3 +1,4 @@
+// Stand-in for GameAnalyticsSDK.GAErrorSeverity (GameAnalytics SDK, not available here): the severity of an error event.
 namespace GameAnalyticsSDK
 {
 	/// <summary>

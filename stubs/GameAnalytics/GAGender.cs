@@ -1,3 +1,4 @@
+// Stand-in for GameAnalyticsSDK.GAGender (GameAnalytics SDK, not available here): a player's gender for analytics.
 namespace GameAnalyticsSDK
 {
 	/// <summary>

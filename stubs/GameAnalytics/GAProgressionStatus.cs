@@ -1,3 +1,4 @@
+// Stand-in for GameAnalyticsSDK.GAProgressionStatus (GameAnalytics SDK, not available here): the status of a progression event.
 namespace GameAnalyticsSDK
 {
 	/// <summary>

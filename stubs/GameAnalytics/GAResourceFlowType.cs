@@ -1,3 +1,4 @@
+// Stand-in for GameAnalyticsSDK.GAResourceFlowType (GameAnalytics SDK, not available here): whether a resource event gains or spends.
 namespace GameAnalyticsSDK
 {
 	/// <summary>

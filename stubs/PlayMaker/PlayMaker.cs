@@ -1,4 +1,4 @@
-// Stand-in for HutongGames.PlayMaker (PlayMaker asset, not available here): events, variables and the action base.
+// Stand-in for HutongGames.PlayMaker (PlayMaker asset, not available here): the FSM with its states, events, variables and the action base.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -6,16 +6,53 @@ using UnityEngine;
 
 namespace HutongGames.PlayMaker
 {
-	/// <summary>The state machine of one PlayMakerFSM; it records each event its actions send.</summary>
+	/// <summary>
+	/// The state machine of one PlayMakerFSM. An event its actions send moves it on only when the
+	/// active state has a transition for it: the state's actions are exited and the next state's entered.
+	/// </summary>
 	public class Fsm
 	{
-		public readonly List<FsmEvent> SentEvents = new List<FsmEvent>();
+		/// <summary>The state entered when the FSM starts, set by whoever builds the scene.</summary>
+		public FsmState StartState = new FsmState();
+
+		public FsmState ActiveState { get; private set; }
+
+		internal MonoBehaviour owner;
 
 		public void Event(FsmEvent fsmEvent)
 		{
-			if (fsmEvent != null)
-				SentEvents.Add(fsmEvent);
+			FsmState next;
+			if (fsmEvent != null && ActiveState != null && ActiveState.Transitions.TryGetValue(fsmEvent.Name, out next))
+			{
+				Exit();
+				Enter(next);
+			}
 		}
+
+		internal void Enter(FsmState state)
+		{
+			ActiveState = state;
+			foreach (FsmStateAction action in state.Actions.ToArray())
+			{
+				action.Fsm = this;
+				action.owner = owner;
+				action.Finished = false;
+				action.OnEnter();
+			}
+		}
+
+		internal void Exit()
+		{
+			foreach (FsmStateAction action in ActiveState.Actions.ToArray())
+				action.OnExit();
+		}
+	}
+
+	/// <summary>One state: its actions, and the state each event (by name) leads to.</summary>
+	public class FsmState
+	{
+		public List<FsmStateAction> Actions = new List<FsmStateAction>();
+		public Dictionary<string, FsmState> Transitions = new Dictionary<string, FsmState>();
 	}
 
 	public class FsmEvent

@@ -1,17 +1,14 @@
-// Stand-in for PlayMakerFSM (PlayMaker asset, not available here): runs one state's actions while enabled.
-using System.Collections.Generic;
+// Stand-in for PlayMakerFSM (PlayMaker asset, not available here): runs its Fsm's active state while enabled.
 using HutongGames.PlayMaker;
 using UnityEngine;
 
 /// <summary>
-/// While enabled, the state is entered at the first Update (OnEnter of each action), then each action
-/// gets OnUpdate every frame until it calls Finish(); disabling exits the state (OnExit of each action).
+/// While enabled, the start state is entered at the first Update (OnEnter of each action), then each
+/// action of the active state gets OnUpdate every frame until it calls Finish(); disabling exits the
+/// active state (OnExit of each action), and enabling again starts over from the start state.
 /// </summary>
 public class PlayMakerFSM : MonoBehaviour
 {
-	/// <summary>The actions of the FSM's one state, set by whoever builds the scene.</summary>
-	public List<FsmStateAction> Actions = new List<FsmStateAction>();
-
 	public Fsm Fsm { get; } = new Fsm();
 
 	bool entered;
@@ -26,17 +23,16 @@ public class PlayMakerFSM : MonoBehaviour
 		if (!entered)
 		{
 			entered = true;
-			foreach (FsmStateAction action in Actions.ToArray())
-			{
-				action.Fsm = Fsm;
-				action.owner = this;
-				action.Finished = false;
-				action.OnEnter();
-			}
+			Fsm.owner = this;
+			Fsm.Enter(Fsm.StartState);
 			return;
 		}
-		foreach (FsmStateAction action in Actions.ToArray())
+		FsmState state = Fsm.ActiveState;
+		foreach (FsmStateAction action in state.Actions.ToArray())
 		{
+			// An action that moved the FSM on leaves the rest of the old state's actions un-updated.
+			if (Fsm.ActiveState != state)
+				break;
 			if (!action.Finished)
 				action.OnUpdate();
 		}
@@ -47,7 +43,6 @@ public class PlayMakerFSM : MonoBehaviour
 		if (!entered)
 			return;
 		entered = false;
-		foreach (FsmStateAction action in Actions.ToArray())
-			action.OnExit();
+		Fsm.Exit();
 	}
 }

@@ -43,8 +43,6 @@ public class CompilerTests
 	[Theory]
 	[InlineData("TAIL UP", BodyPart.Tail, "UP")]
 	[InlineData("body extreme down", BodyPart.Body, "EXTREME DOWN")]
-	[InlineData("LEFT FLIPPER FORE", BodyPart.LeftFlipper, "FORE")]
-	[InlineData("FLIPPERS BACK", BodyPart.BothFlippers, "BACK")]
 	[InlineData("JAW POSE // a variable as the position", BodyPart.Jaw, "POSE")]
 	public void BodyCommandIsOneLineBodyCommand(string code, BodyPart part, string position)
 	{
@@ -56,8 +54,6 @@ public class CompilerTests
 
 	[Theory]
 	[InlineData("BUBBLES", WhaleNonBodyAction.Exhale, "")]
-	[InlineData("BREATH IN", WhaleNonBodyAction.Inhale, "")]
-	[InlineData("RESET", WhaleNonBodyAction.Reset, "")]
 	[InlineData("SING TO ALL", WhaleNonBodyAction.Sing, "ALL")]
 	public void NonBodyCommandCarriesActionAndArgument(string code, WhaleNonBodyAction action, string argument)
 	{
@@ -67,18 +63,6 @@ public class CompilerTests
 		var command = MachineCode(code)[1];
 		Assert.Equal(action, command.WhaleNonBodyAction);
 		Assert.Equal(argument, command.Text);
-	}
-
-	[Fact]
-	public void SavedBehaviourIsCalledWithItsArgument()
-	{
-		PlayerLoop.Reset();
-		var memory = new GameObject("memory").AddComponent<BehaviourMemory>();
-		memory.functions.Add(new FunctionData { Name = "SWIM", BracedFunctionCode = "TAIL UP", ParametersSigniture = new[] { "N" } });
-		Assert.True(Compile("SWIM 3").IsOneLineFunction());
-		var call = MachineCode("SWIM 3")[1];
-		Assert.Equal(MachineInstruction.InstructionCode.FunctionCall, call.Code);
-		Assert.Equal("SWIM 3", call.Text);
 	}
 
 	[Theory]

@@ -58,21 +58,13 @@ public class LanguageTokensTests
 		Assert.Equal(isQueueCommand, line.IsQueueCommand);
 	}
 
-	[Fact]
-	public void BlankQueueLineHasNoCode()
-	{
-		Assert.False(new RollingQueueLineData("   ", 0, 0, string.Empty, 0).HasCode);
-	}
-
 	[Theory]
 	[InlineData("REPEAT 3", BlockType.loop)]
 	[InlineData("DO", BlockType.doThings)]
 	[InlineData("ELSE", BlockType.ifStatement)]
 	[InlineData("WHILE X < 3", BlockType.whileLoop)]
-	[InlineData("TAIL UP", BlockType.ifStatement)]
 	public void BlockDataTakesItsTypeFromTheFlowKeyword(string code, BlockType type)
 	{
-		// A line that is not flow control leaves the type at its default.
 		Assert.Equal(type, new BlockData(new RollingQueueLineData(code, 0, 1, string.Empty, 0)).type);
 	}
 

@@ -37,4 +37,53 @@ public class LanguageToolsTests
 		Assert.StartsWith("Token Count: 3", lineTester.debugCommandOutput);
 		Assert.EndsWith("=> True", lineTester.debugCommandOutput);
 	}
+
+	[Fact]
+	public void WhaleCodeTesterRunsTheBehaviourAndFailsACheckOnAMissingTarget()
+	{
+		Scene.Build();
+		var tester = new GameObject("Whale Code Tester").AddComponent<WhaleCodeTester>().Set("testFunction", "TAIL UP");
+		tester.testFunctionChecks = new[] {
+			new WhaleCodeTester.TestCondition { type = WhaleCodeTester.TestCondition.CheckType.Label },
+			new WhaleCodeTester.TestCondition { type = WhaleCodeTester.TestCondition.CheckType.BodyPartInPosition, bodyPart = BodyPart.Tail, bodyPosition = Position.Up, timeRange = new Vector2(0.5f, 3) },
+			new WhaleCodeTester.TestCondition { type = WhaleCodeTester.TestCondition.CheckType.DistanceToTarget, targetName = "NOBODY" } }.ToList();
+		tester.RunTest();
+		for (int i = 0; i < 120; i++) PlayerLoop.RunFrame(1 / 60f);
+		Assert.Equal(new[] { false, true, true }, tester.testFunctionChecks.Select(c => c.Testing));
+		Assert.Equal(WhaleCodeTester.TestCondition.TestStatus.Passed, tester.testFunctionChecks[1].TestState);
+		Assert.Equal(WhaleCodeTester.TestCondition.TestStatus.Failed, tester.testFunctionChecks[2].TestState);
+		Assert.NotEqual("All checks passed", tester.testingStatus);
+	}
+
+	[Fact]
+	public void BehaviourMemoryTestCompilesASavedBehaviourButNotABrokenOne()
+	{
+		Scene.Build();
+		var test = Object.FindObjectOfType<BehaviourMemory>().gameObject.AddComponent<BehaviourMemoryTest>();
+		test.function = new FunctionData { Name = "BROKEN", BracedFunctionCode = "TAIL" };
+		test.compileFunction = true;
+		PlayerLoop.RunFrame(1 / 60f);
+		Assert.Null(test.compiledFunction);
+		test.functionName = "swim";
+		test.loadFunction = true;
+		PlayerLoop.RunFrame(1 / 60f);
+		Assert.Equal("SWIM", test.compiledFunction.functionName);
+	}
+
+	[Fact]
+	public void MiniMapTesterDrawsTheNextSavedBehaviourOnEachPressOfA()
+	{
+		Scene.Build();
+		var hookup = Object.FindObjectOfType<MiniMapHookupper>();
+		var drawer = Object.Instantiate(hookup.drawerPrefab, hookup.transform).GetComponent<MiniMapDrawer>();
+		drawer.gameObject.AddComponent<MiniMapTester>().miniMapOptions = hookup.textureOptions;
+		var shown = new string[2];
+		for (int i = 0; i < 2; i++) {
+			Input.PressForFrame(KeyCode.A);
+			PlayerLoop.RunFrame(1 / 60f);
+			shown[i] = drawer.nameText.text;
+		}
+		Assert.Equal("EMERGENCY BREACH <color=#fba243></color>", shown[0]);
+		Assert.Equal("APPROACH <color=#fba243>TARGET</color>", shown[1]);
+	}
 }

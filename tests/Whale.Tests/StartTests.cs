@@ -151,6 +151,18 @@ public class StartTests
 		Assert.True(Physics.Inflation > 0.05f, "inflation " + Physics.Inflation);
 	}
 
+	[Fact]
+	public void BodyVeryDownAndStrokesDiveAndBodyVeryUpBringsTheWhaleBack()
+	{
+		Start();
+		Type("BODY VERY DOWN", "SWIM 4");
+		Run(14);
+		Assert.True(Whale.transform.position.y < -3 && Body.Tilt < -30, "depth " + Whale.transform.position.y + ", tilt " + Body.Tilt);
+		Type("BODY VERY UP", "SWIM 3");
+		Run(19);
+		Assert.True(Whale.transform.position.y > -1, "depth " + Whale.transform.position.y);
+	}
+
 	// 3. Non-body commands
 
 	[Fact]
@@ -294,8 +306,43 @@ public class StartTests
 		Run(0.2f);
 		Assert.Equal("Unnamed function, are you sure you want to delete this?", ScreenPrinter.Shown("Single Log Text"));
 		Assert.True(StartScene.Canvas.GetComponentInChildren<BehaviourEditor>().Expanded);
+		Run(5);
+		Assert.Equal(string.Empty, ScreenPrinter.Shown("Single Log Text"));
 		Type("[Escape]");
 		Assert.False(StartScene.Canvas.GetComponentInChildren<BehaviourEditor>().Expanded);
+	}
+
+	[Fact]
+	public void AConfirmedOverwriteSavesTheTypedCode()
+	{
+		Start();
+		Type("NB");
+		Run(0.2f);
+		Type("SWIM", "", "JAW OPEN", "[Escape]");
+		Run(0.2f);
+		Type("[Escape]", "SWIM 1");
+		Run(1);
+		Assert.Equal(Position.Open, Body.JawPosition);
+		Type("EDIT SWIM");
+		Assert.Contains("JAW OPEN", StartScene.Canvas.GetComponentInChildren<BehaviourEditor>().BehaviourCode);
+	}
+
+	[Fact]
+	public void TheSecondEscapeAfterTheUnnamedAndCantNameWarningsDoesNotSave()
+	{
+		Start();
+		Type("NB");
+		Run(0.2f);
+		Type("[Backspace]", "", "TAIL UP", "[Escape]");
+		Run(0.2f);
+		Type("[Escape]", "XYZZY");
+		Assert.Equal("I don't know a behaviour called \"XYZZY\"", Log.latestEntry.Text);
+		Type("NB");
+		Run(0.2f);
+		Type("EMERGENCY BREACH", "", "TAIL UP", "[Escape]");
+		Run(0.2f);
+		Type("[Escape]", "EDIT EMERGENCY BREACH");
+		Assert.StartsWith("STOPWHEN", StartScene.Canvas.GetComponentInChildren<BehaviourEditor>().BehaviourCode);
 	}
 
 	[Fact]
@@ -368,10 +415,10 @@ public class StartTests
 	public void LowAirUnderwaterClearsTheQueueAndBreaches()
 	{
 		Start();
-		Whale.transform.position = new Vector3(0, -30, 0);
-		Physics.AirInLungs = 0.05f;
-		Type("SWIM 9");
-		Run(6);
+		Type("BODY VERY DOWN", "SWIM 9");
+		Run(12);
+		Physics.AirInLungs = 0.01f;
+		Run(1);
 		Assert.Equal("EMERGENCY BREACH", Mind.currentFrameStack.Last().Function.functionName.ToUpper());
 		Assert.Empty(Mind.nextCommandsQueue);
 		Assert.DoesNotContain(Mind.currentFrameStack, f => f.Function.functionName == "SWIM");

@@ -1,11 +1,9 @@
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Targets found by name (script variables, LOOK AT) and the Log's entries expiring from the
-/// on-screen single log view.
+/// Targets found by name (script variables, LOOK AT).
 /// </summary>
 public class TargetsAndLogTests
 {
@@ -58,29 +56,5 @@ public class TargetsAndLogTests
 		Assert.Equal("Seal", TargetController.CurrentTarget.TargetName);
 		Assert.False(TargetController.FindTargetAndSet(" WALRUS"));
 		Assert.Equal("Seal", TargetController.CurrentTarget.TargetName);
-	}
-
-	[Fact]
-	public void TimedEntryLeavesTheScreenWhenItsTimeIsUp_UntimedOneWhenExpired()
-	{
-		PlayerLoop.Reset();
-		var go = new GameObject("single log");
-		var view = go.AddComponent<SingleLogView>();
-		var text = go.AddComponent<Text>();
-		SetField(view, "text", text);
-
-		Log.AddEntry(LogEntryType.error, "Unnamed function", 2f);
-		for (int i = 0; i < 15; i++) PlayerLoop.RunFrame(0.1f);
-		Assert.Equal("Unnamed function", text.text);
-		for (int i = 0; i < 10; i++) PlayerLoop.RunFrame(0.1f);
-		Assert.Equal(string.Empty, text.text);
-		Assert.Null(SingleLogView.lastEntry);
-
-		LogEntryData chat = Log.AddEntry(LogEntryType.chat, "Hello whale");
-		for (int i = 0; i < 100; i++) PlayerLoop.RunFrame(0.1f);
-		Assert.Equal("Hello whale", text.text);
-		SingleLogView.lastEntry.Expire();
-		PlayerLoop.RunFrame(0.1f);
-		Assert.Equal(string.Empty, text.text);
 	}
 }

@@ -101,13 +101,22 @@ public class ViewsTests
 	}
 
 	[Fact]
+	public void AKeyLineWithSecondsHoldsF5AndTheViewTiltsUntilReleased()
+	{
+		Scene.Build();
+		Run(0.2f);
+		Type("[F5] 2");
+		Run(2);
+		Assert.True(Pitch(Look.transform) < -10);
+		Run(2);
+		Assert.True(Pitch(Look.transform) > -10);
+	}
+
+	[Fact]
 	public void FunctionKeysTiltTheViewAndSwitchTheSkyView()
 	{
 		Scene.Build();
 		Run(0.2f);
-		for (int i = 0; i < 60; i++) Type("[F5]");
-		Assert.True(Pitch(Look.transform) < -10);
-
 		Type("[F6]");
 		Run(1.5f);
 		Assert.True(Pitch(Look.transform) < -45);
@@ -298,6 +307,26 @@ public class ViewsTests
 		Run(4);
 		Assert.Empty(Shown("Block Condition"));
 		Assert.Equal(0, BlockStack.Count);
+	}
+
+	[Fact]
+	public void AfterStopAndWhenIdleTheHistoryShowsOnlyLinesRun()
+	{
+		Scene.Build();
+		Run(0.2f);
+		BehaviourMemory.SaveFunction("PATROL", "WHILE DEPTH < 50 {\nTAIL UP\nTAIL DOWN\n}", new[] { "" });
+		Type("PATROL", "JAW OPEN");
+		Run(0.5f);
+		// History colours: yellow running, grey waiting, white run (blue 1).
+		System.Func<List<Text>> history = () => ScreenPrinter.VisibleTexts().Select(p => p.Key).OfType<Text>().Where(t => t.name == "History Text").ToList();
+		Assert.Contains(history(), t => t.text == "JAW OPEN" && t.color.b == 0.5f);
+		Type("STOP");
+		Assert.All(history(), t => Assert.Equal(1, t.color.b));
+		Assert.DoesNotContain(history(), t => t.text == "JAW OPEN");
+		Type("TAIL DOWN");
+		Run(3);
+		Assert.Contains(history(), t => t.text == "TAIL DOWN");
+		Assert.All(history(), t => Assert.Equal(1, t.color.b));
 	}
 
 	// ---------------------------------------------------------------- the rules the views rest on

@@ -9,7 +9,7 @@ namespace UnityEngine.UI
 	/// One field at a time has the focus (InputField.Focused); key events typed through ProcessEvent edit its text at
 	/// the caret. onValueChanged fires on each change of the text, onEndEdit when the focus ends (Enter in a
 	/// single-line field, Escape, another field taking the focus, disabling). Escape restores the text the field
-	/// had when it took the focus. The visible window m_DrawStart..m_DrawEnd is the whole text.
+	/// had when it last activated. The visible window m_DrawStart..m_DrawEnd is the whole text.
 	/// </summary>
 	public class InputField : Selectable
 	{
@@ -39,6 +39,7 @@ namespace UnityEngine.UI
 		string originalText = string.Empty;
 		int anchor;
 		int caret;
+		bool shouldActivateNextUpdate;
 
 		public bool isFocused {
 			get { return Focused == this; }
@@ -77,16 +78,24 @@ namespace UnityEngine.UI
 			ActivateInputField();
 		}
 
-		/// <summary>Takes the focus (ending the edit of the field that had it) and selects all the text.</summary>
+		/// <summary>Takes the focus (ending the edit of the field that had it) and selects all the text; wasCanceled and the text Escape restores are reset when it activates, in its next LateUpdate.</summary>
 		public void ActivateInputField()
 		{
-			if (Focused == this || !isActiveAndEnabled) return;
+			if (!isActiveAndEnabled) return;
+			shouldActivateNextUpdate = true;
+			if (Focused == this) return;
 			if (Focused != null) Focused.DeactivateInputField();
 			Focused = this;
-			wasCanceled = false;
-			originalText = m_Text;
 			anchor = 0;
 			caret = m_Text.Length;
+		}
+
+		void LateUpdate()
+		{
+			if (!shouldActivateNextUpdate) return;
+			shouldActivateNextUpdate = false;
+			wasCanceled = false;
+			originalText = m_Text;
 		}
 
 		internal void DeactivateInputField()
