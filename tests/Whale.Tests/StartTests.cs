@@ -4,6 +4,7 @@ using GameAnalyticsSDK;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 /// <summary>
 /// The start scene (issue 5) played as a player does: lines typed into the console and keys pressed,
@@ -25,26 +26,6 @@ public class StartTests
 			if (found != null) return found;
 		}
 		return null;
-	}
-
-	static void Run(float seconds)
-	{
-		for (float t = 0; t < seconds; t += 1 / 60f) PlayerLoop.RunFrame(1 / 60f);
-	}
-
-	/// <summary>Each line typed (or keys pressed) as the host does, one frame apart.</summary>
-	static void Type(params string[] lines)
-	{
-		foreach (string line in lines) {
-			Keyboard.Type(line);
-			PlayerLoop.RunFrame(1 / 60f);
-		}
-	}
-
-	static void Start()
-	{
-		Scene.Build();
-		Run(0.2f);
 	}
 
 	static string LastAnalytics(string containing)

@@ -5,24 +5,12 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 using Object = UnityEngine.Object;
 
 // Issue 6: the camera rig, the HUD and the views of running code, used as a player uses them.
 public class ViewsTests
 {
-	static void Run(float seconds)
-	{
-		for (float t = 0; t < seconds; t += 1 / 60f) PlayerLoop.RunFrame(1 / 60f);
-	}
-
-	static void Type(params string[] lines)
-	{
-		foreach (string line in lines) {
-			Keyboard.Type(line);
-			PlayerLoop.RunFrame(1 / 60f);
-		}
-	}
-
 	static CameraLookCommands Look { get { return Object.FindObjectOfType<CameraLookCommands>(); } }
 	static Transform Whale { get { return StartScene.Whale.transform; } }
 
@@ -41,8 +29,7 @@ public class ViewsTests
 	[Fact]
 	public void LookCommandsTurnAndTiltTheView()
 	{
-		Scene.Build();
-		Run(0.2f);
+		Start();
 		var headings = new[] { ("LOOK NORTH", 0f), ("LOOK NE", 45f), ("LOOK EAST", 90f), ("LOOK SOUTH EAST", 135f),
 			("LOOK S", 180f), ("LOOK WEST SOUTH", 225f), ("LOOK W", 270f), ("LOOK NW", 315f), ("LOOK N", 0f),
 			("LOOK RIGHT", 22.5f), ("LOOK R", 45f), ("LOOK LEFT", 22.5f), ("LOOK EAST", 90f), ("LOOK FORWARD", 0f), ("LOOK BACK", 180f), ("LOOK E", 90f) };
@@ -67,8 +54,7 @@ public class ViewsTests
 	[Fact]
 	public void LookAroundSweepsWideAndLookAtFollowsTheTarget()
 	{
-		Scene.Build();
-		Run(0.2f);
+		Start();
 		float before = Look.targetDirRotation;
 		Type("LOOK AROUND");
 		Run(1);
@@ -90,8 +76,7 @@ public class ViewsTests
 	[Fact]
 	public void LookCommandsWorkFromInsideABehaviour()
 	{
-		Scene.Build();
-		Run(0.2f);
+		Start();
 		BehaviourMemory.SaveFunction("GAZE", "LOOK WEST\nWAIT\nLOOK UP", new[] { "" });
 		Type("GAZE");
 		Run(0.3f);
@@ -103,8 +88,7 @@ public class ViewsTests
 	[Fact]
 	public void AKeyLineWithSecondsHoldsF5AndTheViewTiltsUntilReleased()
 	{
-		Scene.Build();
-		Run(0.2f);
+		Start();
 		Type("[F5] 2");
 		Run(2);
 		Assert.True(Pitch(Look.transform) < -10);
@@ -115,8 +99,7 @@ public class ViewsTests
 	[Fact]
 	public void FunctionKeysTiltTheViewAndSwitchTheSkyView()
 	{
-		Scene.Build();
-		Run(0.2f);
+		Start();
 		Type("[F6]");
 		Run(1.5f);
 		Assert.True(Pitch(Look.transform) < -45);
@@ -211,8 +194,7 @@ public class ViewsTests
 	[Fact]
 	public void CompassShowsDirectionTiltAndRoll()
 	{
-		Scene.Build();
-		Run(0.2f);
+		Start();
 		var gyro = StartScene.Whale.GetComponentInChildren<GyroController>();
 		TextMeshPro direction = Field<TextMeshPro>(gyro, "directionTextMesh");
 		TextMeshPro tilt = Field<TextMeshPro>(gyro, "tiltTextMesh");
@@ -240,8 +222,7 @@ public class ViewsTests
 	[Fact]
 	public void LabelsHighlightEachPartsPosition()
 	{
-		Scene.Build();
-		Run(0.2f);
+		Start();
 		Type("SHOW LABELS");
 		Run(2.5f);
 		Assert.Equal(new[] { "TAIL" }, Shown("Tail Name"));
@@ -261,8 +242,7 @@ public class ViewsTests
 	[Fact]
 	public void RunningCodeIsShownAndStopClearsIt()
 	{
-		Scene.Build();
-		Run(0.2f);
+		Start();
 		BehaviourMemory.SaveFunction("PATROL", "WHILE DEPTH < 50 {\nTAIL UP\nTAIL DOWN\n}", new[] { "" });
 		Type("PATROL");
 		Run(0.5f);
@@ -298,8 +278,7 @@ public class ViewsTests
 	[Fact]
 	public void ABlockLeavesThePanelWhenItsBehaviourEndsByItself()
 	{
-		Scene.Build();
-		Run(0.2f);
+		Start();
 		BehaviourMemory.SaveFunction("DANCE", "LOOP 2 {\nTAIL UP\n}", new[] { "" });
 		Type("DANCE");
 		Run(0.5f);
@@ -312,8 +291,7 @@ public class ViewsTests
 	[Fact]
 	public void AfterStopAndWhenIdleTheHistoryShowsOnlyLinesRun()
 	{
-		Scene.Build();
-		Run(0.2f);
+		Start();
 		BehaviourMemory.SaveFunction("PATROL", "WHILE DEPTH < 50 {\nTAIL UP\nTAIL DOWN\n}", new[] { "" });
 		Type("PATROL", "JAW OPEN");
 		Run(0.5f);
@@ -368,8 +346,7 @@ public class ViewsTests
 		Assert.Equal("WEST", Keywords.GetCompassDirectionSmartName(270));
 		Assert.Equal("SW", Keywords.GetCompassDirectionSmartName(225));
 
-		Scene.Build();
-		Run(0.2f);
+		Start();
 		Look.targetDirRotation = 100;
 		Type("LOOK LEFT");
 		Assert.Equal(67.5f, Look.targetDirRotation);
@@ -380,8 +357,7 @@ public class ViewsTests
 	[Fact]
 	public void LookAtAnUnknownTargetIsNotHandled()
 	{
-		Scene.Build();
-		Run(0.2f);
+		Start();
 		Type("LOOK EAST", "LOOK AT NOBODY");
 		Run(1);
 		Assert.Equal(90, Look.targetDirRotation);
