@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using TMPro;
 using UnityEngine;
 
 public static partial class StartScene
@@ -115,7 +116,7 @@ public static partial class StartScene
 		Transform root = Child(model.transform, "Root", Vector3.zero).transform;
 		Transform body = Child(root, "Body", Vector3.zero).transform;
 		Transform head = Child(body, "Head", new Vector3(0, 0, 5)).transform;
-		Child(head, "Jaw", new Vector3(0, -0.8f, 1.5f));
+		GameObject jaw = Child(head, "Jaw", new Vector3(0, -0.8f, 1.5f));
 		Child(head, "Blowhole Joint", new Vector3(0, 1, 0));
 		Child(body, "Left Flipper", new Vector3(-1.5f, -0.5f, 2.5f));
 		Child(body, "Right Flipper", new Vector3(1.5f, -0.5f, 2.5f));
@@ -263,6 +264,20 @@ public static partial class StartScene
 		stomach.Set("stomachRenderer", stomachRenderer);
 		stomach.Set("colourGradient", Fade(Color.grey, new Color(1f, 0.6f, 0.2f)));
 		stomach.Set("stomachFillAmount", player ? 0.5f : 0f);
+		jaw.AddComponent<WhaleMouth>().Set("whaleBody", whaleBody).Set("whaleStomach", stomach);
+
+		// The gyro (compass) rides on the whale: SHOW COMPASS and SHOW ALL find it there.
+		Transform gyro = Child(t, "Gyro", Vector3.zero).transform;
+		gyro.gameObject.AddComponent<GyroController>()
+			.Set("innerCircleInner", Child(gyro, "Inner Circle Inner", Vector3.zero).AddComponent<MeshRenderer>())
+			.Set("innerCircleOuter", Child(gyro, "Inner Circle Outer", Vector3.zero).AddComponent<MeshRenderer>())
+			.Set("middleCircle", Child(gyro, "Middle Circle", Vector3.zero).AddComponent<MeshRenderer>())
+			.Set("outerCircle", Child(gyro, "Outer Circle", Vector3.zero).AddComponent<MeshRenderer>())
+			.Set("simpleCircle", Child(gyro, "Simple Circle", Vector3.zero).AddComponent<MeshRenderer>())
+			.Set("directionShortTextMesh", Child(gyro, "Direction Short Text", Vector3.zero).AddComponent<TextMesh>())
+			.Set("directionTextMesh", Child(gyro, "Direction Text", Vector3.zero).AddComponent<TextMeshPro>())
+			.Set("tiltTextMesh", Child(gyro, "Tilt Text", Vector3.zero).AddComponent<TextMeshPro>())
+			.Set("rollTextMesh", Child(gyro, "Roll Text", Vector3.zero).AddComponent<TextMeshPro>());
 
 		var mind = whale.AddComponent<WhaleCodeInterpreter>();
 		mind.Set("whaleBody", whaleBody);

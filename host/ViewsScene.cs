@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -23,7 +22,7 @@ public static class ViewsScene
 		templates.gameObject.SetActive(false);
 
 		BuildCameraRig(whale);
-		BuildHud(whale, canvas);
+		BuildHud(canvas);
 		BuildCodeViews();
 		foreach (GameObject root in roots) root.SetActive(true);
 		roots.Clear();
@@ -110,7 +109,7 @@ public static class ViewsScene
 
 	// ---------------------------------------------------------------- HUD
 
-	static void BuildHud(WhalePlayer whale, Transform canvas)
+	static void BuildHud(Transform canvas)
 	{
 		GameObject hud = Root(Ui("Whale Overlay", canvas));
 		var overlay = hud.AddComponent<WhaleOverlayController>();
@@ -160,19 +159,6 @@ public static class ViewsScene
 				.Set("optionTextScenePrefab", template);
 			parts.Set(joint.field, new WhalePartsOverlay.JointInfo { jointName = joint.name, uiObject = ui });
 		}
-
-		// The gyro (compass) rides on the whale: SHOW ALL finds it there.
-		Transform gyro = Root(Child("Gyro", whale.transform).gameObject).transform;
-		gyro.gameObject.AddComponent<GyroController>()
-			.Set("innerCircleInner", Child("Inner Circle Inner", gyro).gameObject.AddComponent<MeshRenderer>())
-			.Set("innerCircleOuter", Child("Inner Circle Outer", gyro).gameObject.AddComponent<MeshRenderer>())
-			.Set("middleCircle", Child("Middle Circle", gyro).gameObject.AddComponent<MeshRenderer>())
-			.Set("outerCircle", Child("Outer Circle", gyro).gameObject.AddComponent<MeshRenderer>())
-			.Set("simpleCircle", Child("Simple Circle", gyro).gameObject.AddComponent<MeshRenderer>())
-			.Set("directionShortTextMesh", Child("Direction Short Text", gyro).gameObject.AddComponent<TextMesh>())
-			.Set("directionTextMesh", Child("Direction Text", gyro).gameObject.AddComponent<TextMeshPro>())
-			.Set("tiltTextMesh", Child("Tilt Text", gyro).gameObject.AddComponent<TextMeshPro>())
-			.Set("rollTextMesh", Child("Roll Text", gyro).gameObject.AddComponent<TextMeshPro>());
 	}
 
 	// ---------------------------------------------------------------- views of running code

@@ -103,22 +103,18 @@ public static partial class WorldScene
 	}
 
 	/// <summary>
-	/// The AI whale: the player whale's parts with WhalePlayer disabled, run by WhaleAutomated with its
-	/// behaviour; a visible ViewTarget by its name (FOLLOW, SING TO) and a Conversable whale that
-	/// approaches when greeted. It swims 15 m from the player, within reach of a song (SoundWaveSource).
+	/// The AI whale: made from the whale prefab by WhaleAutomated.InitFromPlayerWhale (which drops
+	/// WhalePlayer and the gyro) and run by WhaleAutomated with its behaviour; a visible ViewTarget by its
+	/// name (FOLLOW, SING TO) and a Conversable whale that approaches when greeted. It swims 15 m from the player, within reach of a song (SoundWaveSource).
 	/// </summary>
 	static GameObject BuildAiWhale(string whaleName, Vector3 position)
 	{
 		GameObject whale = StartScene.BuildWhale(whaleName, false);
+		whale.AddComponent<WhaleAutomated>().InitFromPlayerWhale(1, AiWhaleBehaviour);
 		whale.SetActive(false);
 		whale.transform.position = position;
 		whale.transform.rotation = Quaternion.LookRotation(StartScene.Whale.transform.position - position, Vector3.up);
 		whale.AddComponent<ViewTarget>().TargetName = whaleName;
-		whale.AddComponent<WhaleAutomated>()
-			.Set("whaleMind", whale.GetComponent<WhaleCodeInterpreter>())
-			.Set("songController", whale.GetComponent<WhaleSongController>())
-			.Set("whaleBody", whale.GetComponent<WhaleBody>())
-			.Set("behaviour", AiWhaleBehaviour);
 		var conversable = whale.AddComponent<Conversable>();
 		conversable.creatureName = whaleName;
 		conversable.creatureSpecies = "Whale";
@@ -142,7 +138,7 @@ public static partial class WorldScene
 		new GameObject("Name Display").AddComponent<NameDisplay>().nameObjectPrefab = label;
 	}
 
-	/// <summary>A flock of 20 fish (FishBoid prefab) that steer by their neighbours around the flock.</summary>
+	/// <summary>A flock of 20 fish (FishBoid prefab, a Fish that a closing jaw eats) that steer by their neighbours around the flock.</summary>
 	static void BuildFishFlock(Vector3 position)
 	{
 		GameObject fish = Child(templates, "Fish", Vector3.zero);
@@ -154,6 +150,7 @@ public static partial class WorldScene
 		GameObject model = Child(fish.transform, "Fish Model", Vector3.zero);
 		model.AddComponent<MeshFilter>();
 		model.AddComponent<MeshRenderer>();
+		fish.AddComponent<Fish>();
 		var boid = fish.AddComponent<FishBoid>()
 			.Set("placeHolderAnimation", swim)
 			.Set("animator", model.AddComponent<Animator>())

@@ -13,10 +13,11 @@ namespace UnityEngine {
 
 		internal static readonly List<Object> destroyQueue = new List<Object>();
 
-		/// <summary>Runs one frame: Start, fixed steps (FixedUpdate, physics, WaitForFixedUpdate), Update, coroutines, tweens, LateUpdate, render messages, destroys, key release.</summary>
+		/// <summary>Runs one frame: destroys queued between frames, Start, fixed steps (FixedUpdate, physics, WaitForFixedUpdate), Update, coroutines, tweens, LateUpdate, render messages, destroys, key release.</summary>
 		public static void RunFrame(float deltaTime) {
 			Input.BeginFrame();
 			Time.BeginFrame(deltaTime);
+			FlushDestroyQueue(); // destroyed while the scene was built: gone before their Start, as in Unity
 			RunStarts();
 			float step = Time.fixedDeltaTime;
 			while (step > 0 && Time.fixedTimeDouble + step <= Time.timeDouble + 1e-7) {
