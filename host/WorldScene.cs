@@ -105,7 +105,8 @@ public static partial class WorldScene
 	/// <summary>
 	/// The AI whale: made from the whale prefab by WhaleAutomated.InitFromPlayerWhale (which drops
 	/// WhalePlayer and the gyro) and run by WhaleAutomated with its behaviour; a visible ViewTarget by its
-	/// name (FOLLOW, SING TO) and a Conversable whale that approaches when greeted. It swims 15 m from the player, within reach of a song (SoundWaveSource).
+	/// name (FOLLOW, SING TO) and a Conversable whale that approaches when greeted. It swims 15 m from the
+	/// player, within reach of a song (SoundWaveSource).
 	/// </summary>
 	static GameObject BuildAiWhale(string whaleName, Vector3 position)
 	{
