@@ -99,7 +99,6 @@ public static class ViewsScene
 		underWater.aboveWaterIsEnabled = false;
 		var lookCommands = look.gameObject.AddComponent<CameraLookCommands>();
 		lookCommands.cams = new[] { camera };
-		lookCommands.upAngleOnCameraButtonPress = -25;
 
 		var boatMaterial = new Material((Shader)null) { name = "Boat" };
 		GameObject boat = Root(new GameObject("Boat"));

@@ -149,7 +149,6 @@ public class AutoCorrectUI : MonoBehaviour
 
     /// <summary>
     /// With no selection, confirming hides the list until a keystroke gives no matches.
-    /// wordRemainder may still hold the text of an earlier selection.
     /// </summary>
     public string RegisterConfirmPressed()
     {
@@ -195,13 +194,12 @@ public class AutoCorrectUI : MonoBehaviour
         string incompleteWord = string.Empty;
         // The search starts at caretPosition - 1 so only text before the caret counts. LastIndexOf
         // returns -1 when there is no separator.
-        int lastSpaceIndex = caretPosition >= 1 ? inputField.DrawnText().LastIndexOf(' ', caretPosition - 1) : 0;
-        int lastReturnIndex = caretPosition >= 1 ? inputField.DrawnText().LastIndexOf('\n', caretPosition - 1) : 0;
+        int lastSpaceIndex = caretPosition >= 1 ? inputField.DrawnText().LastIndexOf(' ', caretPosition - 1) : -1;
+        int lastReturnIndex = caretPosition >= 1 ? inputField.DrawnText().LastIndexOf('\n', caretPosition - 1) : -1;
         int lastWordEndIndex = Mathf.Max(lastReturnIndex, lastSpaceIndex);
 
-        // A separator at index 0 is treated the same as no separator, so the word starts at 0 and
-        // the separator is not skipped.
-        if (lastWordEndIndex <= 0)
+        // With no separator the word starts at 0; otherwise it starts after the separator.
+        if (lastWordEndIndex < 0)
         {
             lastWordEndIndex = 0;
         }
@@ -226,12 +224,13 @@ public class AutoCorrectUI : MonoBehaviour
         autoCompleteWords.Clear();
         autoCompleteWords.AddRange(FindAutoCompleteCandidates(incompleteWord));
 
+        // Cleared each frame so a stale remainder is not returned once the selection moves off
+        // the list or no word matches.
+        wordRemainder = string.Empty;
+
         if (autoCompleteWords.Count != 0)
         {
             foundResults = true;
-            // Cleared each frame so a stale remainder is not returned once the selection moves off
-            // the list.
-            wordRemainder = string.Empty;
             string newString = string.Empty;
 
             for (int i = 0; i < autoCompleteWords.Count; i++)
@@ -283,9 +282,8 @@ public class AutoCorrectUI : MonoBehaviour
     {
         List<string> words = null;
         
-        // In edit mode Start has not filled the library, so the fixed word list is scanned. Each
-        // matching word is yielded once per prefix that equals the input, so the empty input
-        // repeats words.
+        // In edit mode the fixed word list is scanned instead of the library, which Start may
+        // have filled as well, so each matching word is yielded once.
         if (!Application.isPlaying)
         {
             words = new List<string>();
@@ -300,6 +298,7 @@ public class AutoCorrectUI : MonoBehaviour
                     }
                 }
             }
+            yield break;
         }
 
         // A word longer than every library word has no entry for its length and yields nothing.

@@ -17,6 +17,8 @@ public class BehaviourMemory : MonoBehaviour {
 
 	[SerializeField]
 	private List<FunctionData> defaultFunctions = new List<FunctionData>();
+	// The defaults as set, kept before Start mirrors the live list into defaultFunctions.
+	private List<FunctionData> originalDefaultFunctions;
 
 	[SerializeField]
 	private bool isSilent;
@@ -81,7 +83,7 @@ public class BehaviourMemory : MonoBehaviour {
 	}
 
 	public FunctionData LoadDefaultFunctionManually(string name) {
-		return defaultFunctions.Find(f => f.CleanName == FunctionData.CleanFunctionName(name));
+		return (originalDefaultFunctions ?? defaultFunctions).Find(f => f.CleanName == FunctionData.CleanFunctionName(name));
 	}
 
 	private FunctionData LoadFunctionInternal(string name) {
@@ -127,9 +129,17 @@ public class BehaviourMemory : MonoBehaviour {
 		OnGetFunctionList += GetFunctionListInternal;
 	}
 
+	void OnDestroy() {
+		OnSaveFunction -= SaveFunctionInternal;
+		OnLoadFunction -= LoadFunctionInternal;
+		OnGetFunctionList -= GetFunctionListInternal;
+	}
+
 	private void Start() {
 		if (!isActiveAndEnabled || isSilent)
 			return;
+
+		originalDefaultFunctions = new List<FunctionData>(defaultFunctions);
 
 		foreach (FunctionData defaultFunction in defaultFunctions) {
 			Debug.Log("Saving function " + defaultFunction.CleanName + "\n" + defaultFunction.BracedFunctionCode);

@@ -26,7 +26,7 @@ public class BehaviourMemoryTest : MonoBehaviour {
 			compileFunction = true;
 			function =
 				Array.Find(GetComponents<BehaviourMemory>(), c => c.enabled)
-					.LoadDefaultFunctionManually(functionName);
+					?.LoadDefaultFunctionManually(functionName);
 			loadFunction = false;
 		}
 

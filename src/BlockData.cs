@@ -6,7 +6,7 @@ using UnityEngine;
 [Serializable]
 public class BlockData
 {
-    public BlockType type;
+    public BlockType type = BlockType.other;
     public string additionalText;
     public RollingQueueLineData lineData;
 

@@ -7,9 +7,15 @@ public class BoatMaterialController : MonoBehaviour
 
     private void Awake()
     {
-        // These static events keep a reference to this component, and nothing here unsubscribes.
+        // These static events keep a reference to this component until OnDestroy.
         CameraDepth.OnCameraEmerge += SkyMapSwitcher_OnCameraEmerge;
         CameraDepth.OnCameraSubmerge += SkyMapSwitcher_OnCameraSubmerge;
+    }
+
+    void OnDestroy()
+    {
+        CameraDepth.OnCameraEmerge -= SkyMapSwitcher_OnCameraEmerge;
+        CameraDepth.OnCameraSubmerge -= SkyMapSwitcher_OnCameraSubmerge;
     }
 
     private void SkyMapSwitcher_OnCameraSubmerge()

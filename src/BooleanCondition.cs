@@ -50,9 +50,9 @@ public class BooleanCondition {
 				ComparitorOriginalText = normalised
 			};
 		} else {
-			// Splits the raw, untrimmed text on single spaces, so leading or double spaces shift
-			// the parts, and fewer than three parts throws.
-			var s = raw.Split(new char[]{' '},StringSplitOptions.None);
+			// Splits the text on spaces, skipping leading and doubled ones; fewer than three parts
+			// throws.
+			var s = raw.Split(new char[]{' '},StringSplitOptions.RemoveEmptyEntries);
 			return new BooleanCondition() {
 				Variable1 = s[0].Trim(),
 				Comparitor = (Comparitor)System.Enum.Parse(typeof(Comparitor), s[1],true),
@@ -91,10 +91,9 @@ public class BooleanCondition {
             }
             else
             {
-                // A mismatch restarts matching at the next character without re-testing the
-                // current one against the start of toFind.
-                curMatchIterator = 0;
-                curStart = -1;
+                // A mismatch restarts matching, with the current character tested as a new start.
+                curMatchIterator = s[i] == toFind[0] ? 1 : 0;
+                curStart = curMatchIterator == 1 ? i : -1;
             }
 
             if (curMatchIterator == toFind.Length)

@@ -90,7 +90,7 @@ public class CameraLookCommands : MonoBehaviour
 	
 	float targetFOV = 60;
 
-    public float upAngleOnCameraButtonPress = 25;
+    public float upAngleOnCameraButtonPress = -25;
 
 	// Use this for initialization
 	void Start ()
@@ -104,6 +104,12 @@ public class CameraLookCommands : MonoBehaviour
 
         targetDirRotation = 145;
     }
+
+	void OnDestroy()
+	{
+		ConsoleController.OnFunctionCall -= ConsoleController_OnFunctionCall;
+		ConsoleController.OnFunctionCallFromFunction -= ConsoleController_OnFunctionCall;
+	}
 
     /// <summary>
     /// Checks run in sequence rather than as an else-chain, so one input matching several
@@ -311,9 +317,14 @@ public class CameraLookCommands : MonoBehaviour
         }
 
 
-        // Look-around comes after the kill above, so it is not cancelled by itself.
+        // Look-around comes after the kill above, so it is not cancelled by itself; a sweep still
+        // running is killed here, so only the new one turns the view.
         if (CommandTools.IsCloseToCommand(raw, LookLookCommand1)) //look around
         {
+            if (sweepTween != null)
+            {
+                sweepTween.Kill(false);
+            }
             targetFOV = lookaroundFOV;
             // Tweens the heading a full 360 degrees over 15 seconds; the value finishes one turn
             // past where it began and is not wrapped back.

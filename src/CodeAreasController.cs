@@ -81,6 +81,11 @@ public class CodeAreasController : MonoBehaviour
         ConsoleController.OnFunctionCall += ConsoleController_OnFunctionCall;
     }
 
+    void OnDestroy()
+    {
+        ConsoleController.OnFunctionCall -= ConsoleController_OnFunctionCall;
+    }
+
     void Update()
     {
         if(Input.GetKeyDown(KeyCode.F3))

@@ -60,6 +60,8 @@ public class CompositeImageEffect : MonoBehaviour {
 			// forced refresh.
 			if (mat == null || mat.shader != shader)
 			{
+				// The material it replaces is freed.
+				if (mat != null) DestroyImmediate(mat);
 				mat = new Material(shader);
 			}
 		}

@@ -73,9 +73,8 @@ public class ConditionDisplay : MonoBehaviour
 
         if(blockData != null && blockData.lineData != null)
         {
-            // The text is rebuilt every frame, which replaces the additionalText suffix set in
-            // Initialize.
-            text.text = blockData.lineData.GetEvaluatedCode();
+            // The text is rebuilt every frame, keeping the additionalText suffix set in Initialize.
+            text.text = blockData.lineData.GetEvaluatedCode() + (blockData.additionalText != null ? " :: " + blockData.additionalText : string.Empty);
         }
     }
 

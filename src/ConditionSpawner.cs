@@ -18,6 +18,11 @@ public class ConditionSpawner : MonoBehaviour {
 		conditions = new Dictionary<int, ConditionDisplay>();
 	}
 
+	void OnDestroy() {
+		BlockStack.OnPushBlock -= PushCondition;
+		BlockStack.OnPopBlock -= PopCondition;
+	}
+
 	void PushCondition(BlockData data) {
 		// Keyed by the block's hash code, so pushing two blocks with the same hash throws on Add,
 		// and pop must see the same hash it was pushed with.

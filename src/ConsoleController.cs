@@ -97,7 +97,7 @@ public partial class ConsoleController : MonoBehaviour {
 				historyShifted = true;
 			}
 
-			if (historyShifted) {
+			if (historyShifted && commandHistory.Count > 0) {
 				// Clamping keeps Up and Down in range; index 0 is the blank line, so Down past the
 				// newest entry empties the field.
 				historyPosition = Mathf.Clamp(historyPosition, 0, commandHistory.Count - 1);

@@ -115,6 +115,11 @@ public class Conversable : MonoBehaviour
         ConsoleController.OnFunctionCall -= HandleCommand;
     }
 
+    private void OnDestroy()
+    {
+        conversables.Remove(this);
+    }
+
     private void HandleCommandQuietly(string raw, int timestamp)
     {
         HandleCommand(raw, timestamp);
@@ -171,7 +176,9 @@ public class Conversable : MonoBehaviour
                                         continue;
                                     }
 
-                                    if (conversable == this)
+                                    // A disabled or conversing creature would not answer, so it
+                                    // does not take the greeting from this one.
+                                    if (conversable == this || !conversable.isActiveAndEnabled || conversable.state == State.conversing)
                                     {
                                         continue;
                                     }

@@ -30,7 +30,8 @@ public class CoralRock : MonoBehaviour, IPlacable {
 		UnityEngine.Random.InitState(seed);
 		var transforms = new System.Collections.Generic.List<Transform>(this.GetComponentsInChildren<Transform>());
 		foreach (Transform item in transforms) {
-			if (item != this.transform) {
+			// A grandchild is already gone with its parent.
+			if (item != null && item != this.transform) {
 				DestroyImmediate(item.gameObject);
 			}
 		}

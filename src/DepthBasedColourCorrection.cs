@@ -39,6 +39,7 @@ public class DepthBasedColourCorrection : MonoBehaviour
             if (skyboxRenderTexture != null)
             {
                 skyboxRenderTexture.Release();
+                Destroy(skyboxRenderTexture);
             }
 
             skyboxRenderTexture = new RenderTexture(Screen.width, Screen.height, 24);

@@ -218,8 +218,12 @@ public class ExpandableHistoryArea : MonoBehaviour {
 	//Create the lines for this one if we need to, make them the inactive prefab
 	public void CreateLines(FunctionMultiLine functionLines) {
 		CompiledFunction function = functionLines.frame.Function;
+		// Surplus lines from a longer earlier function are removed.
+		for (int i = functionLines.lines.Count - 1; i >= function.FormattedFunctionLines.Count; i--) {
+			Destroy(functionLines.lines[i].gameObject);
+			functionLines.lines.RemoveAt(i);
+		}
 		for (int i = 0; i < function.FormattedFunctionLines.Count; i++) {
-			// Only adds lines; surplus lines from a longer earlier function are kept.
 			if (i >= functionLines.lines.Count) {
 				HistoryLine line = Instantiate(historyLinePrefab.gameObject).GetComponent<HistoryLine>();
 				line.transform.SetParent(lineHolder);

@@ -78,6 +78,11 @@ public class FollowTarget : MonoBehaviour
         CameraDepth.OnCameraEmerge += SkyMapSwitcher_OnCameraEmerge;
     }
 
+    void OnDestroy()
+    {
+        CameraDepth.OnCameraEmerge -= SkyMapSwitcher_OnCameraEmerge;
+    }
+
     void SkyMapSwitcher_OnCameraEmerge()
     {
 
@@ -124,7 +129,7 @@ public class FollowTarget : MonoBehaviour
             depth = -WhalePlayer.Position.y;
 
             // Stops before dividing by deltaTime, which would be zero while time is paused.
-            if (Time.smoothDeltaTime == 0) return;
+            if (Time.deltaTime == 0) return;
 
             Vector3 previousPosition = transform.position;
 

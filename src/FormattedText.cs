@@ -268,13 +268,8 @@ public class FormattedText {
 		// Taken before partAfterCarret is reattached, so the caret ends right after the pasted
 		// text.
 		var lengthOfLastInsertion = lines[lineToPutTheRestOfTheCaretLine].Text.Length;
-		// For a multi-line paste the rest of the caret line goes in front of the last inserted
-		// line.
-		if (lineToPutTheRestOfTheCaretLine != lineNum) {
-			lines[lineToPutTheRestOfTheCaretLine].Text = partAfterCarret + lines[lineToPutTheRestOfTheCaretLine].Text;
-		} else {
-			lines[lineToPutTheRestOfTheCaretLine].Text = lines[lineToPutTheRestOfTheCaretLine].Text + partAfterCarret;
-		}
+		// The rest of the caret line follows the last inserted line.
+		lines[lineToPutTheRestOfTheCaretLine].Text = lines[lineToPutTheRestOfTheCaretLine].Text + partAfterCarret;
 
 		//Update caret position to be after the pasted text
 		lineNum = lineToPutTheRestOfTheCaretLine;

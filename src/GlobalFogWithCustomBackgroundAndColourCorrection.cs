@@ -142,9 +142,8 @@ public class GlobalFogWithCustomBackgroundAndColourCorrection : PostEffectsBase 
         var sceneMidRangeFogParams = new Vector4();
 
         FogMode sceneMidRangeFogMode = midRangeFogMode;
-        // Mid-range density is scaled by fogDensityMultiplier, the same multiplier the main fog
-        // uses.
-        float sceneMidRangeFogDensity = midRangeFogDensity * fogDensityMultiplier;
+        // Mid-range density is scaled by its own multiplier.
+        float sceneMidRangeFogDensity = midRangeFogDensity * midRangeFogDensityMultiplier;
         float sceneMidRangeFogStartDistance = midRangeFogStartDistance;
         float sceneMidRangeFogEndDistance = midRangeFogEndDistance;
 

@@ -87,6 +87,11 @@ public class GyroController : MonoBehaviour {
 		ConsoleController.OnFunctionCallFromFunction += ConsoleController_OnFunctionCall;
 	}
 
+	void OnDestroy() {
+		ConsoleController.OnFunctionCall -= ConsoleController_OnFunctionCall;
+		ConsoleController.OnFunctionCallFromFunction -= ConsoleController_OnFunctionCall;
+	}
+
 	ConsoleCallbackResult ConsoleController_OnFunctionCall (string command, int uniqueID)
 	{
 		// Spaces are removed and case ignored, so "show compass" matches SHOWCOMPASS; any of the

@@ -16,6 +16,11 @@ public class HelpPage : MonoBehaviour {
 		GetComponent<CanvasGroup>().alpha = 0f;
 	}
 
+	void OnDestroy() {
+		CodeAreasController.OnStateChange -= CodeAreasController_OnStateChange;
+		ConsoleController.OnFunctionCall -= ConsoleController_OnFunctionCall;
+	}
+
 	void Update () {
 		// GetKey rather than GetKeyDown, so the fade restarts every frame while Escape is held.
 		if (Input.GetKey(KeyCode.Escape)) {

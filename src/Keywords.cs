@@ -159,7 +159,7 @@ static public class Keywords
             {WhaleNonBodyAction.Inhale, new[]{"INHALE", "BREATHIN", "BREATH IN"}},
             {WhaleNonBodyAction.Reset, new[]{"RESET"}},
             {WhaleNonBodyAction.Halt, new[]{"HALT"}},
-            {WhaleNonBodyAction.Sing, new[]{"PING", "SING", "SING TO", "SINGTO", "SING AT", "SINGAT"}},
+            {WhaleNonBodyAction.Sing, new[]{"PING", "SING TO", "SINGTO", "SING AT", "SINGAT", "SING"}},
             {WhaleNonBodyAction.FaceNorthDebug, new[]{"___FACE_NORTH_HACK", "___FNH"}},
             
         };
@@ -637,22 +637,22 @@ static public class Keywords
     public static string GetCompassDirectionShortName(float degrees)
     {
         // Mathf.Repeat maps any angle into [0, 360), and the % wraps the top index back to North.
-        // 360 / dirNames.Length is integer division: 360 / 16 = 22. For example, -10 becomes 350,
-        // 350 / 22 ≈ 15.9 rounds to 16, and 16 % 16 = 0 gives "N".
-        return shortDirNames[Mathf.RoundToInt(Mathf.Repeat(degrees, 360) / (360 / dirNames.Length)) % dirNames.Length];
+        // Each name covers 360 / 16 = 22.5 degrees. For example, -10 becomes 350, 350 / 22.5 ≈
+        // 15.6 rounds to 16, and 16 % 16 = 0 gives "N".
+        return shortDirNames[Mathf.RoundToInt(Mathf.Repeat(degrees, 360) / (360f / dirNames.Length)) % dirNames.Length];
     }
 
     public static string GetCompassDirectionLongName(float degrees)
     {
-        return dirNames[Mathf.RoundToInt(Mathf.Repeat(degrees, 360) / (360 / dirNames.Length)) % dirNames.Length];
+        return dirNames[Mathf.RoundToInt(Mathf.Repeat(degrees, 360) / (360f / dirNames.Length)) % dirNames.Length];
     }
 
     public static string GetCompassDirectionSmartName(float degrees)
     {
         // Indices divisible by 4 (0, 4, 8, 12) are the cardinal points and get full names; the
-        // others get shortcuts. For example, 90 gives 90 / 22 ≈ 4.1, index 4, "EAST"; 45 gives
+        // others get shortcuts. For example, 90 gives 90 / 22.5 = 4, index 4, "EAST"; 45 gives
         // index 2, "NE".
-        int cIndex = Mathf.RoundToInt(Mathf.Repeat(degrees, 360) / (360 / dirNames.Length)) % dirNames.Length;
+        int cIndex = Mathf.RoundToInt(Mathf.Repeat(degrees, 360) / (360f / dirNames.Length)) % dirNames.Length;
             
         if (cIndex % 4 == 0)
             return dirNames[cIndex];
@@ -1370,9 +1370,8 @@ static public class Keywords
         {
             foreach (string key in keywordLibrary[type])
             {
-                // Within one type the first listed variant that prefixes the line wins, so "SING
-                // TO X" matches "SING" and leaves " TO X". Order inside each array matters
-                // wherever one variant is a prefix of another.
+                // Within one type the first listed variant that prefixes the line wins, so a
+                // longer variant such as "SING TO" is listed before "SING", its prefix.
                 if (line.StartsWith(key))
                 {
                     foundWord = key;

@@ -256,9 +256,8 @@ public class MachineInstruction
             case InstructionCode.Jump:
             case InstructionCode.JumpIfTrue:
             case InstructionCode.JumpIfFalse:
-                // Throws a NullReferenceException for a jump that has no condition, such as one
-                // built by Jump().
-                return Condition.ToString();
+                // A jump built by Jump() has no condition and shows none.
+                return Condition?.ToString() ?? string.Empty;
             default:
                 return Text;
         }

@@ -15,6 +15,7 @@ public class MiniMapTexture
     int currentLine;
 
     Color32[] allPixels;
+    Thread thread;
 
     public MiniMapTexture(MiniMapData miniMapData, MiniMapTextureOptions options, int currentLine)
     {
@@ -30,7 +31,7 @@ public class MiniMapTexture
 
         // Drawing here writes only into allPixels. texture2D receives them only when ApplyPixels
         // runs.
-        Thread thread = new Thread(DrawTexture);
+        thread = new Thread(DrawTexture);
         thread.Start();
     }
 
@@ -42,6 +43,8 @@ public class MiniMapTexture
 
     public void SetCurrentLine(int newCurrentLine)
     {
+        // Waits for the first drawing, so the two never write the pixels at once.
+        thread.Join();
         SetCurrentLineInternal(newCurrentLine);
         ApplyPixels();
     }
@@ -124,8 +127,8 @@ public class MiniMapTexture
     void DrawLine(int x, int y, int height, List<LineColor> lineColors, byte alpha, ref Color32[] pixels)
     {
         int xOffset = 0;
-        // This is the usable width between the margins. Runs that would pass it are clipped.
-        int maxX = options.width - options.leftMargin - options.rightMargin;
+        // This is the usable width from x to the right margin. Runs that would pass it are clipped.
+        int maxX = options.width - x - options.rightMargin;
 
         for (int i = 0; i < lineColors.Count; i++)
         {

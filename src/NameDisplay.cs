@@ -17,8 +17,7 @@ public class NameDisplay : MonoBehaviour
     /// </summary>
     private void Start()
     {
-        // The same handler serves direct and nested function calls. These handlers are never
-        // unsubscribed.
+        // The same handler serves direct and nested function calls.
         ConsoleController.OnFunctionCall += ConsoleController_OnFunctionCall;
         ConsoleController.OnFunctionCallFromFunction += ConsoleController_OnFunctionCall;
 
@@ -26,6 +25,12 @@ public class NameDisplay : MonoBehaviour
         {
             SpawnNameObject(Conversable.conversables[i]);
         }
+    }
+
+    void OnDestroy()
+    {
+        ConsoleController.OnFunctionCall -= ConsoleController_OnFunctionCall;
+        ConsoleController.OnFunctionCallFromFunction -= ConsoleController_OnFunctionCall;
     }
 
     private void SpawnNameObject(Conversable conversable)

@@ -103,9 +103,9 @@ public class PrefabPlacer : MonoBehaviour {
 						placed.transform.position = hit.point;
 
 						if (orientation == RotationMode.Normal) {
-							placed.transform.eulerAngles = hit.normal;
+							placed.transform.rotation = Quaternion.FromToRotation(Vector3.up, hit.normal);
 						} else if (orientation == RotationMode.RandomRotatedAroundNormal) {
-							placed.transform.eulerAngles = hit.normal;
+							placed.transform.rotation = Quaternion.FromToRotation(Vector3.up, hit.normal);
 							placed.transform.Rotate(Vector3.up, Random.Range(0, 360), Space.Self);
 						} else if (orientation == RotationMode.Random) {
 							placed.transform.rotation = Random.rotationUniform;

@@ -14,6 +14,9 @@ public class CreatureQuestions
 		answers = new Dictionary<string, string>();
 
 		for (int i = 1; i < speciesAnswers.Length; i++) {
+			// A row without this creature's cell, such as the empty row after a trailing newline,
+			// has no answer for it.
+			if (speciesAnswers[i].Length <= columnIndex) continue;
 			// Codes are stored in lower case; callers must pass lower-case codes, because
 			// TryGetAnswer does not change case.
 			string code = speciesAnswers[i][0].ToLower();

@@ -185,6 +185,11 @@ public class RollingQueue
     
     public bool ParseInstruction(List<CompiledFunction> queue, List<Frame> stack)
     {
+        if (stack.Count == 0)
+        {
+            return false;
+        }
+
         // -1 means the running function has not fetched an instruction yet.
         if (stack[0].Function.LastFetchedMachineInstructionLineNumber == -1)
         {
@@ -204,11 +209,6 @@ public class RollingQueue
         queueUID = CreateQueueID(stackUniqueID, lineNumber);
         blockDepth = GetCurrentBlockDepth(stack);
 
-        // This check comes after stack[0] has already been read, so it never guards those reads.
-        if (stack.Count == 0)
-        {
-            return false;
-        }
         var codeLines = stack[0].Function.FormattedFunctionLines;
         bool foundCommand = false;
         if (!foundCommand)

@@ -105,6 +105,8 @@ public class SoundWaveSource : MonoBehaviour {
 
 		Tweener t = sphere.transform.DOScale (speed * duration, duration).SetEase (Ease.Linear).OnComplete (() => 
 			{
+				// The material instance made by renderer.material goes with its sphere.
+				Destroy(renderer.material);
 				Destroy(sphere);
 			}
 		);

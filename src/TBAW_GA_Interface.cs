@@ -16,7 +16,8 @@ public class TBAW_GA_Interface : MonoBehaviour
         // sequence is unaffected.
         var before_state = UnityEngine.Random.state;
         UnityEngine.Random.InitState((int)(System.DateTime.Now.Ticks % int.MaxValue));
-            
+
+        CustomID = string.Empty;
         for (int i = 0; i < 16; i++)
         {
             // Builds 16 uppercase letters A to Z, since 65 is 'A'.
@@ -186,7 +187,7 @@ public class TBAW_GA_Interface : MonoBehaviour
         MetricEvent e = new MetricEvent()
         {
             baseData = new BaseEventData(EventType.Metric, MetricSubType.NoSubType).ToJSON(),
-            whale = new WhaleEventData().ToJSON()
+            whale = new WhaleEventData(body, cameraTransform).ToJSON()
         };
         SendStringToGA(JsonUtility.ToJson(e));
     }

@@ -32,6 +32,10 @@ public class TutorialManager : MonoBehaviour {
         ConsoleController.OnFunctionCall += ConsoleController_OnFunctionCall;
     }
 
+    void OnDestroy() {
+        ConsoleController.OnFunctionCall -= ConsoleController_OnFunctionCall;
+    }
+
     public static void StartTutorial(string name) {
         // Goes through the console path, so name must be close to a start command. The timestamp
         // is not used.

@@ -23,6 +23,11 @@ public class TutorialPrototype : MonoBehaviour
 		ConsoleController.OnFunctionCallGuaranteed += HandleCommand;
 	}
 
+	void OnDestroy()
+	{
+		ConsoleController.OnFunctionCallGuaranteed -= HandleCommand;
+	}
+
 	IEnumerator Start ()
 	{
 		Message ("It's tutorial time! Let's get you moving.");

@@ -220,7 +220,7 @@ public class Variable
     {
         // Passes when any bit of context is shared, so an Anything request matches every
         // non-Undefined variable.
-        if (ValueContext.HasFlag(context))
+        if ((ValueContext & context) != 0)
         {
             if (Type == ValueType.Unevaluated)
             {

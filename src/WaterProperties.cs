@@ -76,25 +76,24 @@ public class WaterProperties : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Density from polynomials in Kelvin temperature and salinity as a fraction: 35 becomes 0.35.
+	/// Density from polynomials in Celsius temperature and salinity as a fraction: 35 becomes 0.035.
 	/// </summary>
 	private float CalcWaterDensity(float temperatureCentigrade, float salinity)
 	{
 		float[] rho = new float[]{999.9f, 0.02034f, -0.006162f, 2.261e-05f, -4.657e-08f};
 		float[] NCoefficients = new float[]{802, -2.001f, 0.01677f, -3.06e-05f, -1.613e-05f};
 		// calculate density
-		float temperatureKelvin = temperatureCentigrade + 273.15f;
-		float salinityN = salinity / 100;
+		float salinityN = salinity / 1000;
 		float waterDensity = rho[0] +
-			(rho[1] * temperatureKelvin) +
-			(rho[2] * temperatureKelvin * temperatureKelvin) +
-			(rho[3] * temperatureKelvin * temperatureKelvin * temperatureKelvin) +
-			(rho[4] * temperatureKelvin * temperatureKelvin * temperatureKelvin * temperatureKelvin) +
+			(rho[1] * temperatureCentigrade) +
+			(rho[2] * temperatureCentigrade * temperatureCentigrade) +
+			(rho[3] * temperatureCentigrade * temperatureCentigrade * temperatureCentigrade) +
+			(rho[4] * temperatureCentigrade * temperatureCentigrade * temperatureCentigrade * temperatureCentigrade) +
 			((NCoefficients[0] * salinityN) +
-			(NCoefficients[1] * salinityN * temperatureKelvin) +
-			(NCoefficients[2] * salinityN * temperatureKelvin * temperatureKelvin) +
-			(NCoefficients[3] * salinityN * temperatureKelvin * temperatureKelvin * temperatureKelvin) +
-			(NCoefficients[4] * salinityN * salinityN * temperatureKelvin * temperatureKelvin));
+			(NCoefficients[1] * salinityN * temperatureCentigrade) +
+			(NCoefficients[2] * salinityN * temperatureCentigrade * temperatureCentigrade) +
+			(NCoefficients[3] * salinityN * temperatureCentigrade * temperatureCentigrade * temperatureCentigrade) +
+			(NCoefficients[4] * salinityN * salinityN * temperatureCentigrade * temperatureCentigrade));
 
 		return waterDensity;
 	}

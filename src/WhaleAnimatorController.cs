@@ -330,24 +330,22 @@ public class WhaleAnimatorController : MonoBehaviour
 
     bodyMovement = DirectionMagnitude.Still;
 
-    // This block reads the body pair but writes to stroke, not bodyMovement, so whenever a body
-    // transition matches it replaces the tail stroke just computed; bodyMovement stays Still every
-    // frame.
+    // The body's movement comes from its last two commands, as the tail stroke does.
     if (oldBodyPosition == Position.Down && bodyPosition == Position.Up)
     {
-      stroke = DirectionMagnitude.FullUp;
+      bodyMovement = DirectionMagnitude.FullUp;
     }
     else if (oldBodyPosition == Position.Up && bodyPosition == Position.Down)
     {
-      stroke = DirectionMagnitude.FullDown;
+      bodyMovement = DirectionMagnitude.FullDown;
     }
     else if (oldBodyPosition == Position.Down && bodyPosition == Position.Straight || oldBodyPosition == Position.Straight && bodyPosition == Position.Up)
     {
-      stroke = DirectionMagnitude.HalfUp;
+      bodyMovement = DirectionMagnitude.HalfUp;
     }
     else if (oldBodyPosition == Position.Up && bodyPosition == Position.Straight || oldBodyPosition == Position.Straight && bodyPosition == Position.Down)
     {
-      stroke = DirectionMagnitude.HalfDown;
+      bodyMovement = DirectionMagnitude.HalfDown;
     }
 
     // How much does Up Down go up or down because of Tail Up Down
@@ -380,8 +378,8 @@ public class WhaleAnimatorController : MonoBehaviour
     }
 
     // Per-second rate of the body offset, measured as the change since last frame divided by
-    // Time.deltaTime. A frame with zero deltaTime gives a division by zero.
-    bodyPositionOffsetVelocity = (bodyUpDownOffset - oldBodyPositionOffset) / Time.deltaTime;
+    // Time.deltaTime; a paused frame (zero deltaTime) has no rate.
+    bodyPositionOffsetVelocity = Time.deltaTime == 0 ? 0 : (bodyUpDownOffset - oldBodyPositionOffset) / Time.deltaTime;
 
     // Pushes the tail's SmoothDamp velocity against the body offset motion before it is used
     // below, so the tail reacts opposite to the body. Example: an offset rising 0.5 per second at
@@ -391,9 +389,8 @@ public class WhaleAnimatorController : MonoBehaviour
     // The tail target is scaled by the same multiplier as the body offset, so a held Down tail
     // settles at bodyTailUpDownOffsetMultiplierOnDownTarget instead of -1.
     tailUpDownPositionFinal = Mathf.SmoothDamp(tailUpDownPositionFinal, bodyTailUpDownOffsetMultipler * tailUpDownPosition, ref tailUpDownSmoothDampVelocity, smoothDampTime);
-    // The offset was already multiplied by bodyTailUpDownOffsetMultipler above and is multiplied
-    // again here, so the applied scale is the multiplier squared; at 0.8 the offset ends at 0.64.
-    bodyUpDownPositionFinal = bodyUpDownTransform.Evaluate(bodyUpDownPosition, stroke) + bodyTailUpDownOffsetMultipler * bodyUpDownOffset;
+    // The offset was already multiplied by bodyTailUpDownOffsetMultipler above.
+    bodyUpDownPositionFinal = bodyUpDownTransform.Evaluate(bodyUpDownPosition, stroke) + bodyUpDownOffset;
 
     bodyLeftRightPositionFinal = bodyLeftRightTransforms.Evaluate(bodyLeftRightPosition, DirectionMagnitude.Still);
 

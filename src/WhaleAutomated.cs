@@ -35,6 +35,11 @@ public class WhaleAutomated : MonoBehaviour, IViewTargetMoverToTarget
         }
     }
 
+    void OnDestroy()
+    {
+        SoundWaveSource.OnSoundEmit -= SoundWaveSource_OnSoundEmit;
+    }
+
     private void WhaleMind_OnWhaleCodeExecutionException(WhaleCodeExecutionException e)
     {
         Debug.LogException(e);

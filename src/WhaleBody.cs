@@ -317,16 +317,20 @@ public class WhaleBody : MonoBehaviour
             whaleSounds.PlayTailDownSound();
         }
 
-        if (oldJawPositionCoroutine != null)
+        // Only a jaw command moves the jaw, so only it restarts the jaw's step.
+        if (cmd.bodyPart == BodyPart.Jaw)
         {
-            StopCoroutine(oldJawPositionCoroutine);
+            if (oldJawPositionCoroutine != null)
+            {
+                StopCoroutine(oldJawPositionCoroutine);
+            }
+            // The previous jaw timer is stopped so IsJawClosing stays true for a full step after the
+            // latest jaw change, not a shorter earlier one.
+            oldJawPositionCoroutine = StartCoroutine(JawPositionUpdateRoutine(StepTime));
+            // Recorded before jawPosition is updated below, so IsJawClosing holds while the jaw goes
+            // from open to closed.
+            oldJawPosition = jawPosition;
         }
-        // The previous jaw timer is stopped so IsJawClosing stays true for a full step after the
-        // latest jaw change, not a shorter earlier one.
-        oldJawPositionCoroutine = StartCoroutine(JawPositionUpdateRoutine(StepTime));
-        // Recorded before jawPosition is updated below, so IsJawClosing holds while the jaw goes
-        // from open to closed.
-        oldJawPosition = jawPosition;
 
         if (OnWhaleAction != null)
         {

@@ -397,16 +397,6 @@ public static class WhaleCodeCompiler {
 		}
 
 		var action = Keywords.GetWhaleNonBodyActionInLine(line, out originalText, out remainder);
-		if (action == WhaleNonBodyAction.Sing) {
-			// "SING TO X" is matched by "SING", leaving " TO X".
-			var rest = remainder.TrimStart();
-			foreach (var preposition in new[] { "TO", "AT" }) {
-				if (rest == preposition || rest.StartsWith(preposition + " ")) {
-					remainder = " " + rest.Substring(preposition.Length);
-					break;
-				}
-			}
-		}
 		if (action != WhaleNonBodyAction.Undefined && StartsWord(remainder)) {
 			var argument = remainder.Trim();
 			if (action != WhaleNonBodyAction.Sing && argument != string.Empty) {
@@ -445,7 +435,8 @@ public static class WhaleCodeCompiler {
 	}
 
 	/// <summary>
-	/// "X TO Y" becomes the interpreter's "X to Y"; Y may add or take away one value.
+	/// "X TO Y" becomes the interpreter's "X to Y"; Y may start with a minus, and add or take away
+	/// one value.
 	/// </summary>
 	static string GetSetText(string remainder, int lineNumber) {
 		int to = remainder.IndexOf(" TO ");
@@ -457,7 +448,7 @@ public static class WhaleCodeCompiler {
 		if (name == string.Empty || name.Contains(" ") || value == string.Empty) {
 			throw new WhaleCodeCompilerException("SET needs a one-word name and a value, like SET X TO 3", lineNumber);
 		}
-		var operands = value.Split('+', '-');
+		var operands = (value.StartsWith("-") ? value.Substring(1) : value).Split('+', '-');
 		if (operands.Length > 2 || Array.Exists(operands, o => o.Trim() == string.Empty)) {
 			throw new WhaleCodeCompilerException("SET can only add or take away one value, like SET X TO X + 1", lineNumber);
 		}

@@ -380,8 +380,8 @@ public class WhaleCodeInterpreter : MonoBehaviour, IVariableLibraryWithUnknownCo
             var rightHandString = tokens[1].Trim();
             // Only one binary minus or plus is handled: "A - B" splits on every '-', so a third
             // operand is ignored, and the result is turned back into a variable by parsing its
-            // number text.
-            if (rightHandString.Contains("-"))
+            // number text. A leading minus belongs to the number, as in "-5".
+            if (rightHandString.IndexOf('-') > 0)
             {
                 var args = rightHandString.Split('-');
                 var arg0 = GetVariableSilentWithString(args[0].Trim());

@@ -31,10 +31,10 @@ public class WhaleCodeTest : MonoBehaviour
         {
             DoTestFormat();
             executeOnce = false;
-            if (formatOnEnter)
+            if (formatOnEnter && formattedFunction != null)
             {
                 // Replaces the input with its formatted output, so the next run formats already
-                // formatted text.
+                // formatted text. Code that did not compile has no output and stays as typed.
                 testFunction = formattedFunction;
             }
         }
@@ -45,6 +45,7 @@ public class WhaleCodeTest : MonoBehaviour
 
     void DoTestFormat()
     {
+        formattedFunction = null;
         try
         {
             // Indented source is first converted to braced form using four spaces per indent

@@ -28,15 +28,15 @@ public class WhaleFollowTarget : MonoBehaviour
 
         float diff = minDepth - predictDepth;
 
-        // Accumulates the depth gap every frame, not scaled by deltaTime: with minDepth 1 and
-        // predicted depth 0.5, the count grows 0.5 per frame and saturates at 1 in two frames.
-        goToHighCount += diff * countPerSecondPerDepthDifference;
+        // Accumulates the depth gap per second: with minDepth 1 and predicted depth 0.5, the count
+        // grows 0.5 times countPerSecondPerDepthDifference each second.
+        goToHighCount += diff * countPerSecondPerDepthDifference * Time.deltaTime;
         goToHighCount = Mathf.Clamp01(goToHighCount);
 
         var pos = Mathf.Lerp(0, highPositionOffset, goToHighCount);
 
-        // Dividing by timeScale keeps the easing speed in real time when game time is slowed or
-        // sped up; a timeScale of zero divides by zero.
-        this.followTarget.localPosition = Vector3.Lerp(this.followTarget.localPosition, Vector3.up * pos, Time.deltaTime / Time.timeScale * 1);
+        // The unscaled time keeps the easing speed in real time when game time is slowed, sped up
+        // or paused.
+        this.followTarget.localPosition = Vector3.Lerp(this.followTarget.localPosition, Vector3.up * pos, Time.unscaledDeltaTime * 1);
     }
 }

@@ -178,10 +178,11 @@ public class WhaleLungs : MonoBehaviour {
                 toColour = inactiveColourGradient.Evaluate(whalePhysics.AirInLungs);
             }
 
-            if(fountainEffect.isPlaying)
+            if(fountainEffect.isPlaying || fountainSoundPlaying)
             {
                 fountainEffect.Stop();
                 whaleSounds.StopFountainSound();
+                fountainSoundPlaying = false;
             }
 
             timeUnderwater += Time.deltaTime;
@@ -237,6 +238,7 @@ public class WhaleLungs : MonoBehaviour {
 
         fountainEffect.Play();
         whaleSounds.PlayFountainSound();
+        fountainSoundPlaying = true;
 
         yield return new WaitForSeconds(maxFountainTime);
 
@@ -244,4 +246,7 @@ public class WhaleLungs : MonoBehaviour {
     }
 
     private bool BlowholeAboveWater { get; set; }
+
+    // The sound outlasts the effect, which the routine stops after maxFountainTime.
+    private bool fountainSoundPlaying;
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 public class WhaleMeshFixer : MonoBehaviour {
@@ -65,6 +66,7 @@ public class WhaleMeshFixer : MonoBehaviour {
         m.uv3 = s.uv3;
         m.uv4 = s.uv4;
 
+        m.subMeshCount = s.subMeshCount;
         for (int i = 0; i < s.subMeshCount; i++)
             m.SetIndices(s.GetIndices(i), s.GetTopology(i), i);
 
@@ -88,10 +90,12 @@ public class WhaleMeshFixer : MonoBehaviour {
     {
         Mesh m = new Mesh();
 
-        
+        m.subMeshCount = s.subMeshCount;
         for (int i = 0; i < s.subMeshCount; i++)
         {
             var indices = s.GetIndices(i);
+            // Each submesh's vertices follow those of the submeshes before it.
+            int offset = m.vertexCount;
 
             Debug.Log("Creating low poly mesh: " + indices.Length + " indices, " + s.vertexCount + " verts");
 
@@ -121,19 +125,20 @@ public class WhaleMeshFixer : MonoBehaviour {
                 Vertices[j + 1] = s.vertices[indices[j + 1]];
                 Vertices[j + 2] = s.vertices[indices[j + 2]];
 
-                Triangles[j] = j;
-                Triangles[j + 1] = j + 1;
-                Triangles[j + 2] = j + 2;
+                Triangles[j] = offset + j;
+                Triangles[j + 1] = offset + j + 1;
+                Triangles[j + 2] = offset + j + 2;
 
 
-                // Scaled by the renderer's lossy scale, so the normals match the shape as it
-                // appears in the world under non-uniform scale.
+                // Worked out on the shape as it appears in the world under the renderer's lossy
+                // scale, then scaled back, so the normal is stored in object space as the renderer
+                // expects.
                 var point = Vector3.Scale(Vertices[j], lossyScale);
                 var point1 = Vector3.Scale(Vertices[j + 1], lossyScale);
                 var point2 = Vector3.Scale(Vertices[j + 2], lossyScale);
 
                 var normal =
-                    Vector3.Cross(Vector3.Normalize(point - point1), Vector3.Normalize(point - point2)).normalized;
+                    Vector3.Scale(Vector3.Cross(Vector3.Normalize(point - point1), Vector3.Normalize(point - point2)), lossyScale).normalized;
 
                 Normals[j] = normal;
                 Normals[j + 1] = normal;
@@ -148,15 +153,14 @@ public class WhaleMeshFixer : MonoBehaviour {
                 Colors[j + 2] = color;
             }
 
-            // These are set once per submesh loop, so each submesh replaces the vertices of the
-            // previous one; only the last submesh's data survives.
-            m.vertices = Vertices;
-            m.normals = Normals;
+            // Appended to the data of the submeshes before.
+            m.vertices = m.vertices.Concat(Vertices).ToArray();
+            m.normals = m.normals.Concat(Normals).ToArray();
             m.SetIndices(Triangles, MeshTopology.Triangles, i);
-            m.boneWeights = BoneWeights;
+            m.boneWeights = m.boneWeights.Concat(BoneWeights).ToArray();
             m.bindposes = s.bindposes;
-            m.uv = UVs;
-            m.colors = Colors;
+            m.uv = m.uv.Concat(UVs).ToArray();
+            m.colors = m.colors.Concat(Colors).ToArray();
 
             Debug.Log("New Mesh: " + Triangles.Length + " indices, " + m.vertexCount + " verts");
         }

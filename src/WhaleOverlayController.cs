@@ -67,9 +67,13 @@ public class WhaleOverlayController : MonoBehaviour
         FadeDepth(false);
         FadeLabels(false);
 
-        // Subscribed only here and never unsubscribed in the code shown.
         ConsoleController.OnFunctionCall += ConsoleController_OnFunctionCall;
         ConsoleController.OnFunctionCallFromFunction += ConsoleController_OnFunctionCall;
+    }
+
+    void OnDestroy() {
+        ConsoleController.OnFunctionCall -= ConsoleController_OnFunctionCall;
+        ConsoleController.OnFunctionCallFromFunction -= ConsoleController_OnFunctionCall;
     }
 
 
@@ -201,9 +205,8 @@ public class WhaleOverlayController : MonoBehaviour
 
         lungOverlayMaterial.SetFloat("_Fill", WhalePlayer.PlayerInstance.Physics.AirInLungs);
 
-        // Seconds of air left at the slow, inactive rate; e.g. 0.5 × 1800 s = 900 s shows as 15
-        // and 0. The "#" format prints nothing for zero, so a zero value is shown as an empty
-        // string.
+        // Seconds of air left at the slow, inactive rate; e.g. 0.5 × 1800 s = 900 s shows as
+        // 15:00, with whole seconds padded to two digits.
         var r = WhalePlayer.PlayerInstance.Physics.AirInLungs * WhalePlayer.PlayerInstance.Lung.OxygenUseWhileInActive;
         var minutesR = Mathf.Floor(r / 60);
         r %= 60;
@@ -214,7 +217,7 @@ public class WhaleOverlayController : MonoBehaviour
         calmR %= 60;
 
         oxygenText.text = "<size=34>OXYGEN</size>\n" +
-                                        minutesR.ToString("#")+":"+r.ToString("#")+" / "+ minutesCalmR.ToString("#") +":"+ calmR.ToString("#")+"\n"+
+                                        minutesR.ToString("0")+":"+Mathf.Floor(r).ToString("00")+" / "+ minutesCalmR.ToString("0") +":"+ Mathf.Floor(calmR).ToString("00")+"\n"+
                                         Mathf.CeilToInt(WhalePlayer.PlayerInstance.Physics.AirInLungs * 100) + "%";
 
         // The camera overlay fades opposite to the lung panel.

@@ -317,6 +317,7 @@ public class WhalePhysics : MonoBehaviour
     [SerializeField, ReadOnly] float tailPosition = 0;
     List<PositionAction> positionActionsToPerform = new List<PositionAction>();
     Coroutine stopTailMovingFlag;
+    Tween tailTween;
     bool tailMoving;
     bool tailMovingDownFromUp;
     float tailMovingDownFromUpStartTime;
@@ -549,12 +550,15 @@ public class WhalePhysics : MonoBehaviour
         DOTween.To(() => rightFlipperPosition, t => rightFlipperPosition = t, GetFlipperPosition(position), time);
     }
     /// <summary>
-    /// Stops any pending "not moving" coroutine from an earlier move. Without this, that coroutine
-    /// could clear tailMoving in the middle of this new move.
+    /// Stops any earlier tail tween and its pending "not moving" coroutine. Without this, they
+    /// could move the tail or clear tailMoving in the middle of this new move.
     /// </summary>
     public void MoveTailPosition(Position position, float time) {
         if (stopTailMovingFlag != null) {
             StopCoroutine(stopTailMovingFlag);
+        }
+        if (tailTween != null) {
+            tailTween.Kill();
         }
         tailMoving = true;
         // A swipe only counts when the tail is exactly at 1, meaning a previous Up tween has
@@ -565,7 +569,7 @@ public class WhalePhysics : MonoBehaviour
             tailMovingDownFromUpStartTime = Time.time;
             tailMovingDownFromUpTotalTime = time;
         }
-        DOTween.To(() => tailPosition, t => tailPosition = t, GetTailPosition(position), time).OnComplete(() => {
+        tailTween = DOTween.To(() => tailPosition, t => tailPosition = t, GetTailPosition(position), time).OnComplete(() => {
             stopTailMovingFlag = StartCoroutine(WaitSomeFramesAndMarkTailAsNotMoving());
         });
     }
@@ -897,15 +901,15 @@ public class WhalePhysics : MonoBehaviour
         // applies. Drag is scaled by the submerged fraction, so a fully airborne whale gets no
         // linear drag.
         for (int i = 0; i < 3; ++i) {
-            linearDragFactorComponent = LinearDragFactor[i] * LinearDragMultiplier;
+            linearDragFactorComponent = LinearDragFactor[i];
             if (i == 2) {
                 if (jawPosition == 0) {
                     if (tailMoving || Gliding) {
-                        linearDragFactorComponent = LinearDragMovingFactor * LinearDragMultiplier;
+                        linearDragFactorComponent = LinearDragMovingFactor;
                     }
                 }
                 if (localVelocity[i] < 0) {
-                    linearDragFactorComponent = LinearDragBackwardsFactor * LinearDragMultiplier;
+                    linearDragFactorComponent = LinearDragBackwardsFactor;
                 }
             }
             linearDragFactorComponent *= PercentageOfBodyInWater;

@@ -151,6 +151,8 @@ public class WhalePlayer : MonoBehaviour
         ConsoleController.OnFunctionCallLate += ConsoleController_OnCoreCommandCallLate;
 
         Mind.OnWhaleCodeExecutionException += OnWhaleCodeExecutionException;
+        // The first time air runs low the countdown starts full, as it does after a forced breach.
+        emergencyBreachTimeRemaining = emergencyBreachTime;
         whalePhysics.OnAirLevelDangerouslyLow += OnAirLevelsDangerouslyLow;
 
         // Waits one frame before queueing the start behaviour, so other objects can finish their
@@ -174,6 +176,13 @@ public class WhalePlayer : MonoBehaviour
         }
         
         StartCoroutine(SendOrientationEveryPeriodRoutine());
+    }
+
+    void OnDestroy()
+    {
+        ConsoleController.OnFunctionCall -= ConsoleController_OnCoreCommandCall;
+        ConsoleController.OnFunctionCallFromFunction -= ConsoleController_OnCoreCommandCall;
+        ConsoleController.OnFunctionCallLate -= ConsoleController_OnCoreCommandCallLate;
     }
 
     public void OnWhaleCodeExecutionException(WhaleCodeExecutionException e)

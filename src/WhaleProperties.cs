@@ -109,7 +109,7 @@ public class WhaleProperties : MonoBehaviour
         // Divides the mass back by the volume just derived from it, so this equals
         // tissueDensityAtDepth.
         retValue.totalDensityAtDepthWithEmptyLung = massAtFullScaleKG / retValue.tissueVolumeAtDepth;
-        retValue.massOfAirInFullLungs = densityOfAir / retValue.lungVolumeAtSurface;
+        retValue.massOfAirInFullLungs = densityOfAir * retValue.lungVolumeAtSurface;
         retValue.totalDensityAtDepthWithFullLung = (massAtFullScaleKG + retValue.massOfAirInFullLungs) / (retValue.tissueVolumeAtDepth + retValue.lungVolumeAtDepth);
 
         // The simple model overrides both totals with the one explicit curve, so lung fullness

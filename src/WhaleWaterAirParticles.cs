@@ -96,6 +96,7 @@ public class WhaleWaterAirParticles : MonoBehaviour
             // water triggers a leaving-water event on its first frame.
             if (!massPointAboveWaterTime.ContainsKey(_transform)) {
                 massPointAboveWaterTime[_transform] = -1;
+                massPointWaterEmission[_transform] = massPointBubbleEmission[_transform] = -1;
             }
             if (!massPointBelowWaterTime.ContainsKey(_transform)) {
                 massPointBelowWaterTime[_transform] = -1;

@@ -69,6 +69,7 @@ public class CompilerTests
 	[InlineData(5, 1)]
 	[InlineData(2, 2)]
 	[InlineData(0, 3)]
+	[InlineData(-1, 3)]
 	public void IfElseIfElseRunsOneBranch(int start, int expected)
 	{
 		Assert.Equal(expected, RunAndReadX(

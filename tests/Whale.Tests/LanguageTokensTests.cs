@@ -119,4 +119,12 @@ public class LanguageTokensTests
 		mind.currentFrameStack.Add(frame);
 		Assert.Equal(expected, mind.EvaluateBooleanCondition(BooleanCondition.ParseSingle(text, true)));
 	}
+
+	[Fact]
+	public void AVariableEvaluatesForAnyContextItShares()
+	{
+		var depth = new Variable(Variable.Context.Depth, 5);
+		Assert.Same(depth, depth.GetEvaluatedVariableForContext(Variable.Context.Number));
+		Assert.Throws<IncorrectContextException>(() => depth.GetEvaluatedVariableForContext(Variable.Context.Boolean));
+	}
 }

@@ -20,6 +20,19 @@ public class LanguageToolsTests
 		Assert.Equal("IF DEPTH > 10\n{\n    TAIL UP\n}\nBUBBLES", test.formattedFunction.Replace("\r", "").TrimEnd());
 		Assert.Contains(test.optimisedMachineCode, i => i.Code == MachineInstruction.InstructionCode.JumpIfFalse);
 		Assert.True(test.rawMachineCode.Count >= test.optimisedMachineCode.Count);
+
+		// A jump with no condition prints too; formatting on Enter keeps code that does not
+		// compile as typed.
+		test.formatOnEnter = true;
+		test.testFunction = "loop 2\n    tail up";
+		test.executeOnce = true;
+		PlayerLoop.RunFrame(1 / 60f);
+		Assert.Contains(test.optimisedMachineCode, i => i.Code == MachineInstruction.InstructionCode.Jump);
+		Assert.All(test.optimisedMachineCode, i => Assert.Contains(" @ Line ", i.ToString()));
+		test.testFunction = "tail";
+		test.executeOnce = true;
+		PlayerLoop.RunFrame(1 / 60f);
+		Assert.Equal("tail", test.testFunction);
 	}
 
 	[Fact]
@@ -66,8 +79,10 @@ public class LanguageToolsTests
 		Assert.Null(test.compiledFunction);
 		test.functionName = "swim";
 		test.loadFunction = true;
+		BehaviourMemory.SaveFunction("SWIM", "JAW OPEN", new[] { "" });
 		PlayerLoop.RunFrame(1 / 60f);
 		Assert.Equal("SWIM", test.compiledFunction.functionName);
+		Assert.DoesNotContain("JAW", test.function.BracedFunctionCode);
 	}
 
 	[Fact]

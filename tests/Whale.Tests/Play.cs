@@ -17,6 +17,16 @@ static class Play
 		}
 	}
 
+	/// <summary>What the game wrote to standard error (its errors and exceptions) while the action ran.</summary>
+	public static string Errors(System.Action action)
+	{
+		System.IO.TextWriter was = System.Console.Error;
+		var errors = new System.IO.StringWriter();
+		System.Console.SetError(errors);
+		try { action(); } finally { System.Console.SetError(was); }
+		return errors.ToString();
+	}
+
 	/// <summary>A fresh scene, run for 0.2 s.</summary>
 	public static void Start()
 	{

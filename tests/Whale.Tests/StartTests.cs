@@ -52,6 +52,8 @@ public class StartTests
 	public void AnUnknownLineIsAnInvalidCallAndIsNotRecalled()
 	{
 		Start();
+		Assert.Equal(string.Empty, Errors(() => Type("[UpArrow]", "[DownArrow]")));
+		Assert.Equal(string.Empty, InputField.Focused.text);
 		int before = GameAnalytics.ErrorEvents.Count;
 		Type("TAIL UP", "FLY AWAY");
 		Assert.Contains("InvalidCall", LastAnalytics("FLY AWAY"));
@@ -133,6 +135,29 @@ public class StartTests
 	}
 
 	[Fact]
+	public void AJawClosedWithATailStrokeIsClosingForAFullStep()
+	{
+		Start();
+		Type("JAW OPEN");
+		Run(1.6f);
+		Type("JAW CLOSE AND TAIL UP");
+		Run(1);
+		Assert.True(Body.IsJawClosing);
+		Run(1);
+		Assert.False(Body.IsJawClosing);
+	}
+
+	[Fact]
+	public void WaterAndLungsSetTheWhalesDensity()
+	{
+		Start();
+		Whale.GetComponent<WaterProperties>().Set("densityModel", DensityModel.ComplexModel);
+		WhalePropertyValues values = Whale.GetComponent<WhaleProperties>().GetWhaleProperties(10);
+		Assert.InRange(values.seaWaterDensity, 1024, 1028);
+		Assert.Equal(1.225f * values.lungVolumeAtSurface, values.massOfAirInFullLungs, 4);
+	}
+
+	[Fact]
 	public void BodyVeryDownAndStrokesDiveAndBodyVeryUpBringsTheWhaleBack()
 	{
 		Start();
@@ -158,6 +183,12 @@ public class StartTests
 		Run(6.2f);
 		Assert.False(blowhole.IsBubbleing);
 		Assert.False(Part(Whale, "Bubble Sound").GetComponent<AudioSource>().isPlaying);
+		// The fountain sound lasts until the blowhole goes under, after its spray has stopped.
+		AudioSource fountain = Part(Whale, "Fountain Sound").GetComponent<AudioSource>();
+		Assert.True(fountain.isPlaying);
+		Whale.transform.position = new Vector3(0, -10, 0);
+		Run(0.5f);
+		Assert.False(fountain.isPlaying);
 	}
 
 	[Fact]
@@ -400,6 +431,8 @@ public class StartTests
 		Run(12);
 		Physics.AirInLungs = 0.01f;
 		Run(1);
+		Assert.Contains(Mind.currentFrameStack, f => f.Function.functionName == "SWIM");
+		Run(6);
 		Assert.Equal("EMERGENCY BREACH", Mind.currentFrameStack.Last().Function.functionName.ToUpper());
 		Assert.Empty(Mind.nextCommandsQueue);
 		Assert.DoesNotContain(Mind.currentFrameStack, f => f.Function.functionName == "SWIM");
@@ -449,6 +482,19 @@ public class StartTests
 	}
 
 	// 7. Analytics
+
+	[Fact]
+	public void AnUnloadedSceneLeavesNoHandlersInTheStaticEvents()
+	{
+		Start();
+		PlayerLoop.Reset();
+		var held = typeof(WhalePlayer).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+			.SelectMany(t => t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+			.Where(f => typeof(System.Delegate).IsAssignableFrom(f.FieldType))
+			.SelectMany(f => ((System.Delegate)f.GetValue(null))?.GetInvocationList() ?? new System.Delegate[0])
+			.Where(d => d.Target is Object).Select(d => d.Method.DeclaringType.Name + "." + d.Method.Name);
+		Assert.Empty(held);
+	}
 
 	[Fact]
 	public void AnalyticsHearTheSessionConsoleMetricsAndBehaviours()

@@ -71,6 +71,13 @@ public class ViewsTests
 		}
 		Assert.InRange(Mathf.DeltaAngle(Look.transform.localEulerAngles.y, Look.targetDirRotation), -10, 10);
 		Assert.True(Camera.main.fieldOfView < 75);
+
+		// A second sweep replaces the first, whose end no longer narrows the view.
+		Type("LOOK AROUND");
+		Run(9);
+		Type("LOOK AROUND");
+		Run(10);
+		Assert.True(Camera.main.fieldOfView > 75);
 	}
 
 	[Fact]
@@ -147,6 +154,31 @@ public class ViewsTests
 		Assert.False(particles.activeSelf);
 		Assert.True(Field<AudioSource>(sky, "emergeSound").isPlaying);
 		Assert.False(Field<AudioSource>(sky, "submergeSound").isPlaying);
+	}
+
+	[Fact]
+	public void TheMiniMapClipsANestedLongLineAtItsRightMargin()
+	{
+		Start();
+		MiniMapTextureOptions options = Object.FindObjectOfType<MiniMapHookupper>().textureOptions;
+		var deep = new CompiledFunction(new FunctionData { Name = "DEEP", BracedFunctionCode =
+			"LOOP 2\n{\nLOOP 2\n{\nLOOP 2\n{\nBODY VERY LEFT AND LEFT FLIPPER FORWARD AND RIGHT FLIPPER BACK AND TAIL VERY UP\n}\n}\n}" }, string.Empty, true);
+		var map = new MiniMapTexture(new MiniMapData(deep.FormattedFunctionLines), options, 0);
+		map.SetCurrentLine(deep.FormattedFunctionLines.FindIndex(l => l.Contains("TAIL")));
+		Color32[] pixels = map.texture2D.GetPixels32();
+		for (int i = 0; i < pixels.Length; i++)
+			if (i % options.width >= options.width - options.rightMargin) Assert.Equal(0, pixels[i].a);
+	}
+
+	[Fact]
+	public void APausedGameKeepsTheCameraAndTheWhaleInPlace()
+	{
+		Start();
+		Type("TAIL UP", "BODY UP");
+		Run(0.5f);
+		Time.timeScale = 0;
+		Run(0.5f);
+		Assert.DoesNotContain(Object.FindObjectsOfType<Transform>(), t => float.IsNaN(t.position.x + t.position.y + t.position.z + t.rotation.w));
 	}
 
 	static void Drive(Rigidbody body, Vector3 velocity, float seconds)
@@ -341,6 +373,7 @@ public class ViewsTests
 		Assert.Equal("N", Keywords.GetCompassDirectionShortName(0));
 		Assert.Equal("N", Keywords.GetCompassDirectionShortName(-10));
 		Assert.Equal("NE", Keywords.GetCompassDirectionShortName(45));
+		Assert.Equal("NNW", Keywords.GetCompassDirectionShortName(345));
 		Assert.Equal(Keywords.GetCompassDirectionLongName(90), Keywords.GetCompassDirectionLongName(450));
 		Assert.Equal("SOUTH", Keywords.GetCompassDirectionLongName(180));
 		Assert.Equal("WEST", Keywords.GetCompassDirectionSmartName(270));

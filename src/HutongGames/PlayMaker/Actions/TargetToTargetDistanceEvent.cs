@@ -16,6 +16,12 @@ namespace HutongGames.PlayMaker.Actions
 		float timeGreaterThan;
 		float timeLessThan;
 
+		public override void OnEnter()
+		{
+			// Each visit to the state times the distance afresh.
+			timeGreaterThan = timeLessThan = 0;
+		}
+
 		public override void OnUpdate()
 		{
 			// Targets are looked up by name every frame, so renaming or removing a target takes
